@@ -50,7 +50,7 @@ public class DevEventTester : MonoBehaviour
 
         // ---------------- Force events ----------------
         if (GUILayout.Button("Schedule Oil Spill (in 2 days, warn 2)"))
-            RandomEventManager.Instance.ScheduleEvent(GameEventType.OilSpill, daysBefore: 2, warnDays: 2);
+            RandomEventManager.Instance.ScheduleEvent(GameEventType.OilSpill, daysFromNow: 2, warnDaysBefore: 2);
 
         if (GUILayout.Button("Trigger Oil Spill NOW"))
             RandomEventManager.Instance.TriggerNow(GameEventType.OilSpill);
@@ -66,7 +66,7 @@ public class DevEventTester : MonoBehaviour
         // and zero warning days.
         int.TryParse(GUILayout.TextField(stormWarn.ToString(), GUILayout.Width(40)), out stormWarn);
         if (GUILayout.Button("Schedule Storm (now+warn)", GUILayout.Width(180)))
-            RandomEventManager.Instance.ScheduleEvent(GameEventType.Storm, daysBefore: stormWarn, warnDays: stormWarn);
+            RandomEventManager.Instance.ScheduleEvent(GameEventType.Storm, daysFromNow: stormWarn, warnDaysBefore: stormWarn);
         GUILayout.EndHorizontal();
         if (GUILayout.Button("Trigger Storm NOW"))
             RandomEventManager.Instance.TriggerNow(GameEventType.Storm);

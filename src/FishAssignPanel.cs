@@ -93,7 +93,7 @@ public class FishAssignPanel : MonoBehaviour
         if (chosenCount <= 0) return;
 
         // Block Fish Cage assignment without a fishnet assigned
-        if (targetBuilding != null && targetBuilding.buildingType == BuildingCategory.FishCage && !ItemManager.Instance.HasAssignedFishnet(targetBuilding))
+        if (targetBuilding != null && targetBuilding.buildingType == BuildingCategory.Cage && !ItemManager.Instance.HasAssignedFishnet(targetBuilding))
         {
             PromptsManager.Instance.CreateNewPrompt("You need a fishnet to assign fish to this cage.");
             return;

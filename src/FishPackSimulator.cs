@@ -933,7 +933,7 @@ public class FishPackSimulator : MonoBehaviour, ISimulatable
     {
         // Water tanks and RAS use the building's own capacity; everything else uses this pack's
         // field.
-        if (currentBuilding != null && (currentBuilding.buildingType == BuildingCategory.WaterTank || currentBuilding.buildingType == BuildingCategory.RAS))
+        if (currentBuilding != null && (currentBuilding.buildingType == BuildingCategory.Cage || currentBuilding.buildingType == BuildingCategory.RAS))
         {
             return currentBuilding.GetCageCapacityKg();
         }

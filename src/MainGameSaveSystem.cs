@@ -1075,7 +1075,7 @@ public class MainGameSaveSystem : MonoBehaviour
 
             // Only items saved as on site are reattached. Any other saved state comes back as in
             // storage.
-            if (saved.state != (int)ItemState.OnSite)
+            if (saved.state != (int)ItemState.Assigned)
             {
                 itemData.state = ItemState.InStorage;
                 itemData.assignedBuilding = null;
@@ -1673,8 +1673,8 @@ public class MainGameSaveSystem : MonoBehaviour
                 daysInCage = GetField(fish, "daysInCage", 0),
                 daysSinceFridgeEntry = GetField(fish, "daysSinceFridgeEntry", 0),
                 isSpoiled = GetField(fish, "isSpoiled", false),
-                diseaseType = diseaseTracker != null ? (int)diseaseTracker.activeDisease : (int)DiseaseType.Healthy,
-                diseaseSeverity = diseaseTracker != null ? (int)diseaseTracker.severity : (int)DiseaseSeverity.None,
+                diseaseType = diseaseTracker != null ? (int)diseaseTracker.activeDisease : (int)DiseaseType.None,
+                diseaseSeverity = diseaseTracker != null ? (int)diseaseTracker.severity : (int)DiseaseSeverity.Mild,
                 diseaseDays = diseaseTracker != null ? Mathf.Max(0, diseaseTracker.diseaseDays) : 0,
                 isVaccinated = diseaseTracker != null && diseaseTracker.isVaccinated,
                 vaccinationDaysRemaining = diseaseTracker != null ? Mathf.Max(0, diseaseTracker.vaccinationDaysRemaining) : 0,

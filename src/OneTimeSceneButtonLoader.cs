@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class OneTimeSceneButtonLoader : MonoBehaviour
 {
     [Header("Target Scene")]
-    [SerializeField] private string sceneName = "Notic_Scene";
+    [SerializeField] private string sceneName = "Notice_Scene";
 
     [SerializeField] private bool disableButtonIfAlreadyUsed = true;
 

@@ -502,7 +502,7 @@ public class RandomEventManager : MonoBehaviour
         foreach (var b in BuildingManager.Instance.allBuildings)
         {
             // Sea cages are skipped here since they were handled above.
-            if (b.buildingType != BuildingCategory.SeaCage)
+            if (b.buildingType != BuildingCategory.Cage)
             {
                 var bh = b.GetComponent<BuildingHealth>();
                 if (bh == null) bh = b.gameObject.AddComponent<BuildingHealth>();

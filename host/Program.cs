@@ -1,0 +1,144 @@
+// The start: plays the engine's part for the built game (Assembly-CSharp) and reads typed commands
+// in place of touches and a screen.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Host
+{
+    public const float FrameStep = 1f / 30f;
+
+    public static void Main()
+    {
+        Engine.Reset();
+        Boot();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string output = Run(line);
+            if (output.Length > 0) Console.Write(output);
+        }
+        if (!Engine.QuitRequested) Engine.Quit();
+    }
+
+    /// <summary>Runs the game's start-up methods, registers the scenes and loads the lobby.</summary>
+    public static void Boot()
+    {
+        var methods = typeof(GameSession).Assembly.GetTypes()
+            .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null)
+            .ToList();
+        foreach (var m in methods) m.Invoke(null, null);
+        Scenes.Register();
+        SceneManager.LoadScene("Lobby_Scene");
+        Engine.Step(FrameStep);
+    }
+
+    /// <summary>Runs one typed command and returns what it prints.</summary>
+    public static string Run(string line)
+    {
+        var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return "";
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "click": return Click(arg);
+            case "set": return Set(arg);
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                Engine.Step(FrameStep);
+                return "";
+            case "wait":
+                int frames = Mathf.Max(1, Mathf.RoundToInt(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / FrameStep));
+                for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step(FrameStep);
+                return "";
+            case "show": return Show(arg);
+            case "quit":
+                Engine.Quit();
+                return "";
+            default: return "unknown command: " + parts[0] + "\n";
+        }
+    }
+
+    /// <summary>The object at a path of names from a scene root, or null.</summary>
+    public static GameObject Find(string path)
+    {
+        var names = path.Split('/', 2);
+        foreach (var root in Engine.RootObjects())
+        {
+            if (root == null || root.name != names[0]) continue;
+            if (names.Length == 1) return root;
+            var t = root.transform.Find(names[1]);
+            if (t != null) return t.gameObject;
+        }
+        return null;
+    }
+
+    static string Click(string path)
+    {
+        var go = Find(path);
+        if (go == null)
+        {
+            // Not an object: a button that a behaviour draws in OnGUI, by its label.
+            Engine.ClickGui(path);
+            Engine.Step(FrameStep);
+            return "";
+        }
+        var button = go.GetComponent<Button>();
+        if (button == null || !go.activeInHierarchy || !button.interactable)
+            return "not clickable: " + path + "\n";
+        // The engine's event system logs a listener's exception and goes on.
+        try { button.onClick.Invoke(); }
+        catch (Exception e) { Debug.LogError(e); }
+        Engine.Step(FrameStep);
+        return "";
+    }
+
+    static string Set(string arg)
+    {
+        int cut = arg.LastIndexOf(' ');
+        if (cut < 0) return "usage: set PATH VALUE\n";
+        string path = arg.Substring(0, cut), value = arg.Substring(cut + 1);
+        var go = Find(path);
+        // An input field's text may hold spaces: the longest path that names an object wins.
+        while (go == null && (cut = path.LastIndexOf(' ')) > 0)
+        {
+            value = path.Substring(cut + 1) + " " + value;
+            path = path.Substring(0, cut);
+            go = Find(path);
+        }
+        if (go == null || !go.activeInHierarchy) return "no such object: " + path + "\n";
+        var inv = System.Globalization.CultureInfo.InvariantCulture;
+        if (go.GetComponent<Slider>() is Slider slider) slider.value = float.Parse(value, inv);
+        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = bool.Parse(value);
+        else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) dropdown.value = int.Parse(value, inv);
+        else if (go.GetComponent<TMP_InputField>() is TMP_InputField input) input.text = value;
+        else return "not settable: " + path + "\n";
+        Engine.Step(FrameStep);
+        return "";
+    }
+
+    static string Show(string path)
+    {
+        var sb = new StringBuilder();
+        sb.Append("scene: ").Append(SceneManager.GetActiveScene().name).Append('\n');
+        var roots = path.Length > 0 ? new[] { Find(path) } : Engine.RootObjects().ToArray();
+        foreach (var root in roots)
+        {
+            if (root == null || !root.activeInHierarchy) continue;
+            foreach (var text in root.transform.GetComponentsInChildren<TMP_Text>(false))
+                sb.Append(PathOf(text.transform)).Append(": ").Append(text.text).Append('\n');
+        }
+        return sb.ToString();
+    }
+
+    public static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}

@@ -1,0 +1,6 @@
+public enum BillStage
+{
+    Normal,
+    Increased,
+    FinalWarning
+}

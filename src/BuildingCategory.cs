@@ -1,0 +1,13 @@
+public enum BuildingCategory
+{
+    Cage,
+    RAS,
+    Office,
+    PackagingUnit,
+    Fridge,
+    Storage,
+    Laboratory,
+    Other,
+    NoAssigned,
+    PrivateDock
+}

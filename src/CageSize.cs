@@ -1,0 +1,7 @@
+public enum CageSize
+{
+    Small,
+    Medium,
+    Large,
+    ExtraLarge
+}

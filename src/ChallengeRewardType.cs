@@ -1,0 +1,5 @@
+public enum ChallengeRewardType
+{
+    Coins,
+    StaffMoodFullRestore
+}

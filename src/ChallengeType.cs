@@ -1,0 +1,6 @@
+public enum ChallengeType
+{
+    WikiReading,
+    HarvestFish,
+    SellFish
+}

@@ -1,0 +1,6 @@
+public enum DiagnosisSeverity
+{
+    Mild,
+    Moderate,
+    Severe
+}

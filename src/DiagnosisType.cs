@@ -1,0 +1,8 @@
+public enum DiagnosisType
+{
+    AllOk,
+    Bacterial,
+    Parasitic,
+    Viral,
+    Nutritional
+}

@@ -1,0 +1,6 @@
+public enum DiseaseSeverity
+{
+    Mild,
+    Moderate,
+    Severe
+}

@@ -1,0 +1,8 @@
+public enum DiseaseType
+{
+    None,
+    Bacterial,
+    Parasitic,
+    Viral,
+    Nutritional
+}

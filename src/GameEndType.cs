@@ -1,0 +1,6 @@
+public enum GameEndType
+{
+    Win,
+    Lose,
+    Quit
+}

@@ -1,0 +1,7 @@
+public enum GameEventType
+{
+    OilSpill,
+    PredatorAttack,
+    Storm,
+    PowerShortage
+}

@@ -1,0 +1,25 @@
+public enum ItemKind
+{
+    AutoFeeder,
+    RAS_DrumFilter,
+    RAS_BeadFilter,
+    RAS_MBBR,
+    RAS_Ozone,
+    RAS_OxygenSystem,
+    Treatment_Tarpaulin,
+    Hydrogen_Peroxide_Bath,
+    Formalin_Bath,
+    Vaccines,
+    Vaccination_Machine,
+    Vaccination_Crew,
+    Fishnet,
+    DeceasedFishNet,
+    CollectionNet,
+    Camera,
+    Thermometer,
+    OxiGuard,
+    AntiPredator,
+    Light,
+    SpotlightSystem,
+    OilBoom
+}

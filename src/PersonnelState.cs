@@ -1,0 +1,5 @@
+public enum PersonnelState
+{
+    Assigned,
+    Available
+}

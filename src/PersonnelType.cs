@@ -1,0 +1,10 @@
+public enum PersonnelType
+{
+    Admin,
+    AdminSales,
+    Diver,
+    Ichthyologist,
+    IchthyologistGeneticist,
+    SimpleWorker,
+    Electrician
+}

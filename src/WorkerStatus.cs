@@ -1,0 +1,5 @@
+public enum WorkerStatus
+{
+    Working,
+    Resting
+}

@@ -1,0 +1,25 @@
+// Stand-in for the asset-store package Easy Grid Builder Pro: the scene's list of grids (the scene fills it)
+// and the grid that building goes to (the first one unless the scene sets another).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SoulGames.EasyGridBuilderPro
+{
+    public class MultiGridManager : MonoBehaviour
+    {
+        public static MultiGridManager Instance { get; private set; }
+
+        [Header("Grids")]
+        public List<EasyGridBuilderPro> easyGridBuilderProList = new List<EasyGridBuilderPro>();
+        public EasyGridBuilderPro activeGridSystem;
+
+        private void Awake()
+        {
+            Instance = this;
+            if (activeGridSystem == null && easyGridBuilderProList.Count > 0)
+            {
+                activeGridSystem = easyGridBuilderProList[0];
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for the Unity engine: Input, answered from the keys and touches the host gives Engine.
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+    }
+
+    public static class Input
+    {
+        /// <summary>True during the frame after Engine.PressKey(key).</summary>
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return Engine.frameKeys.Contains(key);
+        }
+
+        public static int touchCount
+        {
+            get { return Engine.touches.Length; }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return Engine.touches[index];
+        }
+    }
+}

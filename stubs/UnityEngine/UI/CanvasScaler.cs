@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.UI.CanvasScaler: keeps its settings; nothing is scaled.
+namespace UnityEngine.UI
+{
+    public class CanvasScaler : MonoBehaviour
+    {
+        public enum ScaleMode
+        {
+            ConstantPixelSize,
+            ScaleWithScreenSize,
+            ConstantPhysicalSize
+        }
+
+        public enum ScreenMatchMode
+        {
+            MatchWidthOrHeight,
+            Expand,
+            Shrink
+        }
+
+        public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
+        public Vector2 referenceResolution = new Vector2(800, 600);
+        public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
+        public float matchWidthOrHeight;
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.UI.Toggle: isOn raises onValueChanged on a change.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Toggle : Selectable
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        [SerializeField] private bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                {
+                    return;
+                }
+
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+    }
+}
