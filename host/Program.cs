@@ -36,6 +36,8 @@ public static class Host
         foreach (var m in methods) m.Invoke(null, null);
         Scenes.Register();
         SceneManager.LoadScene("Lobby_Scene");
+        // The load comes at the end of the first frame, and the scene's Start in the second.
+        Engine.Step(FrameStep);
         Engine.Step(FrameStep);
     }
 
@@ -55,9 +57,15 @@ public static class Host
                 return "";
             case "wait":
                 int frames = Mathf.Max(1, Mathf.RoundToInt(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / FrameStep));
-                for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step(FrameStep);
+                for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+                {
+                    // Frames run at once, but a web request needs real time to come back.
+                    if (Engine.RequestsInFlight) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(FrameStep));
+                    Engine.Step(FrameStep);
+                }
                 return "";
             case "show": return Show(arg);
+            case "drag": return Drag(arg);
             case "quit":
                 Engine.Quit();
                 return "";
@@ -92,7 +100,9 @@ public static class Host
         var button = go.GetComponent<Button>();
         if (button == null || !go.activeInHierarchy || !button.interactable)
             return "not clickable: " + path + "\n";
-        // The engine's event system logs a listener's exception and goes on.
+        // A click selects the button, and the event system logs a listener's exception and goes on.
+        if (UnityEngine.EventSystems.EventSystem.current != null)
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(go);
         try { button.onClick.Invoke(); }
         catch (Exception e) { Debug.LogError(e); }
         Engine.Step(FrameStep);
@@ -120,6 +130,27 @@ public static class Host
         else if (go.GetComponent<TMP_InputField>() is TMP_InputField input) input.text = value;
         else return "not settable: " + path + "\n";
         Engine.Step(FrameStep);
+        return "";
+    }
+
+    /// <summary>One finger (X1 Y1 X2 Y2) or two (a second X1 Y1 X2 Y2) from start to end: down, moved, up, a frame each.</summary>
+    static string Drag(string arg)
+    {
+        var v = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+            .Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        if (v.Length != 4 && v.Length != 8) return "usage: drag X1 Y1 X2 Y2 [X1 Y1 X2 Y2]\n";
+        foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
+        {
+            var touches = new Touch[v.Length / 4];
+            for (int f = 0; f < touches.Length; f++)
+            {
+                int i = f * 4 + (phase == TouchPhase.Began ? 0 : 2);
+                touches[f] = new Touch { fingerId = f, phase = phase, position = new Vector2(v[i], v[i + 1]) };
+            }
+            Engine.SetTouches(touches);
+            Engine.Step(FrameStep);
+        }
+        Engine.SetTouches();
         return "";
     }
 

@@ -7,6 +7,7 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("Lobby_Scene", BuildLobby);
+        Engine.RegisterScene("MainGame_Scene", BuildMainGame);
         Engine.RegisterScene("Notice_Scene", BuildNotice);
         Engine.RegisterScene("CreditsScene", BuildCredits);
     }

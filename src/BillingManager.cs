@@ -142,6 +142,7 @@ public class BillingManager : MonoBehaviour
 
         // Notify UI system to update left buttons
         GameUIManager.Instance?.RefreshBillsAlert();
+        FindObjectOfType<BillingListUI>(true)?.RefreshBills();
     }
 
     private int CreateBuildingMaintenanceBills(int today)

@@ -49,8 +49,8 @@ public class BuildingManager : MonoBehaviour, ISimulatable
     private int nextBuildIndex = 1;
 
    /// <summary>
-   /// Ignores null. Assigns a build index only once, renames the building's group, then refreshes
-   /// Today Env and tutorial progress.
+   /// Ignores null. Adds the building to allBuildings once, assigns a build index only once, renames
+   /// the building's group, then refreshes Today Env and tutorial progress.
    /// </summary>
    public void RegisterBuilding(Building b)
 {
@@ -61,6 +61,7 @@ public class BuildingManager : MonoBehaviour, ISimulatable
 
     // Remove missing entries first
     allBuildings.RemoveAll(x => x == null);
+    if (!allBuildings.Contains(b)) allBuildings.Add(b);
 
     // Safety: prevent duplicate registration of the same object
     if (allBuildings.Count(x => x == b) > 1)

@@ -208,10 +208,10 @@ public class EventPopupUI : MonoBehaviour
 
     private void OnOkPressed()
     {
-        // Hide clears onConfirm, so the callback is captured by the null-conditional call only if
-        // Hide ran after; here Hide nulls it first, so onConfirm is null when invoked.
+        // Hide clears onConfirm, so the callback is taken first and invoked once the popup is closed.
+        var confirm = onConfirm;
         Hide();
-        onConfirm?.Invoke();
+        confirm?.Invoke();
     }
 
     public void Hide()

@@ -86,10 +86,9 @@ public class GameUIManager : MonoBehaviour
 
     public void OpenWikiUI()
     {
-        UIBlockerManager.Instance.Block();
-        // Here Block runs before CloseAllPanels, which then calls Unblock several times; whether
-        // the blocker stays up depends on how UIBlockerManager counts.
+        // Block comes after CloseAllPanels, whose Unblock calls would otherwise release it.
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         wikiPanel?.SetActive(true);
     }
 
@@ -101,14 +100,14 @@ public class GameUIManager : MonoBehaviour
 
     public void OpenMarketUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         marketPanel?.SetActive(true);
     }
     public void OpenPersonelUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         personelPanel?.SetActive(true);
     }
 
@@ -122,8 +121,8 @@ public class GameUIManager : MonoBehaviour
 
     public void OpenBillslUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         billsPanel?.SetActive(true);
         // Refreshing on open and on close keeps the red dot in step with bills paid inside the
         // panel.
@@ -141,8 +140,8 @@ public class GameUIManager : MonoBehaviour
 
     public void OpenChallengeslUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         challengesPanel?.SetActive(true);
     }
 
@@ -159,8 +158,8 @@ public class GameUIManager : MonoBehaviour
     }
     public void OpenGuideUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         GuidePanel?.SetActive(true);
     }
 
@@ -172,8 +171,8 @@ public class GameUIManager : MonoBehaviour
 
     public void OpenSettingsUI()
     {
-        UIBlockerManager.Instance.Block();
         CloseAllPanels();
+        UIBlockerManager.Instance.Block();
         settingsPanel?.SetActive(true);
     }
 

@@ -90,7 +90,6 @@ public class RandomEventManager : MonoBehaviour
     {
         // Advance power simulations
         PowerManager.Instance?.OnNewDay();
-        OilBoomManager.Instance?.OnNewDay();
         int today = GameTimeManager.Instance.AbsoluteDay;
 
         // First day when events are allowed: seed schedules and notify once
@@ -98,14 +97,13 @@ public class RandomEventManager : MonoBehaviour
         {
             SeedDueDaysFrom(today);
             schedulesInitialized = true;
-            // The winter plan is set only here, so storms occur only if this first enabled day
-            // falls in winter.
             InitWinterPlan(today);
             PromptsManager.Instance.CreateNewPrompt("Random events are now enabled. Stay alert!");
         }
 
         // Until initialized, do nothing this day
         if (!schedulesInitialized) return;
+        InitWinterPlan(today);
 
         // Generate warnings and triggers based on fixed day intervals
         ScheduleIntervalsIfDue(today);

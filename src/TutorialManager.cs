@@ -16,7 +16,7 @@ public class TutorialManager : MonoBehaviour
     public TutorialOverlayUI UI;
 
     [Header("End Tutorial Action")]
-    public string lobbySceneName = "Lobby";    // Target scene name
+    public string lobbySceneName = "Lobby_Scene";    // Target scene name
   
 
     public bool IsRunning { get; private set; }

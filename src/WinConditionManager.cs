@@ -12,7 +12,7 @@ public class WinConditionManager : MonoBehaviour
 
     [Header("🎯 Win Condition")]
     public int fishSellGoal = 1000000; // Total fish to sell to win
-    public string lobbySceneName = "LobbyScene";
+    public string lobbySceneName = "Lobby_Scene";
 
     [Header("📜 UI")]
     public GameObject winPopup; // UI panel to show when won

@@ -35,6 +35,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; private set; }
 
+        /// <summary>Whether a web request is still on its way.</summary>
+        public static bool RequestsInFlight => Networking.UnityWebRequest.inFlight > 0;
+
         static Engine()
         {
             NewWorld();

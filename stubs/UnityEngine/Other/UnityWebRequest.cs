@@ -51,6 +51,9 @@ namespace UnityEngine.Networking
 
         private static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
+        // Requests sent and not yet finished; the host lets real time pass while there are any.
+        internal static int inFlight;
+
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url, string method)
@@ -92,10 +95,12 @@ namespace UnityEngine.Networking
         {
             UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation { webRequest = this };
             result = Result.InProgress;
+            Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 await SendAsync();
                 operation.isDone = true;
+                Interlocked.Decrement(ref inFlight);
             });
             return operation;
         }

@@ -1,0 +1,354 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Buildings, power, items and bills in the main scene, driven by typed commands.</summary>
+public class BuildingTests : GameTest
+{
+    public BuildingTests()
+    {
+        PlayerPrefs.SetString("Backend.ApiBaseUrl", "http://127.0.0.1:9/api");
+        GameSession.Instance.SetLocation("Reno");
+        GameSession.Instance.SetFish("Corvina");
+        SceneManager.LoadScene("MainGame_Scene");
+        Run("wait 0.1");
+    }
+
+    static string Text(string path)
+    {
+        return Host.Find(path).GetComponent<TMP_Text>().text;
+    }
+
+    static bool Active(string path)
+    {
+        var go = Host.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    /// <summary>Chooses a building in the shop and confirms it; returns the placed building.</summary>
+    static Building Build(string name)
+    {
+        Run("click Canvas/HUD/ShopButton", $"click Canvas/ShopPanel/Buildings/{name}/ChooseButton",
+            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
+        return BuildingManager.Instance.allBuildings.Last();
+    }
+
+    /// <summary>Opens a placed building's panel and presses its upgrade button.</summary>
+    static void Upgrade(string name)
+    {
+        Run($"click World/Grid/{name}(Clone)", "click Canvas/BuildingPanel/General/UpgradeButton");
+    }
+
+    static void BuyItems(params string[] kinds)
+    {
+        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/ItemsTab");
+        foreach (var kind in kinds) Run($"click Canvas/ShopPanel/Items/{kind}");
+        Run("click Canvas/ShopPanel/CloseButton");
+    }
+
+    static void Days(int count)
+    {
+        for (int i = 0; i < count; i++) GameTimeManager.Instance.AdvanceOneDay();
+    }
+
+    static void NoErrors()
+    {
+        Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+    }
+
+    [Fact]
+    public void AChosenBuildingStandsOnTheGridNamedAndNumberedAndCancelDropsTheChoice()
+    {
+        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/Office/ChooseButton");
+        Assert.False(Active("Canvas/ShopPanel"));
+        Assert.True(Active("Canvas/BuildConfirm/Buttons"));
+        Run("click Canvas/BuildConfirm/Buttons/ConfirmButton");
+        Assert.False(Active("Canvas/BuildConfirm/Buttons"));
+        var first = Host.Find("World/Grid/Office(Clone)").GetComponent<Building>();
+        Assert.Equal("Office", first.buildingName);
+
+        var second = Build("Office");
+        Assert.Equal("Office 1", first.buildingName);
+        Assert.Equal("Office 2", second.buildingName);
+
+        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/Fridge/ChooseButton",
+            "click Canvas/BuildConfirm/Buttons/CancelButton");
+        Assert.False(Active("Canvas/BuildConfirm/Buttons"));
+        Assert.Equal(2, BuildingManager.Instance.allBuildings.Count);
+
+        Run("click World/Grid/Office(Clone)", "wait 0.1");
+        Assert.Equal("Office 1 (Office)", Text("Canvas/Tooltips/Tooltip(Clone)/Title"));
+        Assert.Equal("Level: 1/3", Text("Canvas/Tooltips/Tooltip(Clone)/Details"));
+        Run("click Canvas/BuildingPanel/General/CloseButton", "wait 0.1");
+        Assert.Null(Host.Find("Canvas/Tooltips/Tooltip(Clone)"));
+
+        Run("click Canvas/HUD/PersonnelButton", "click Canvas/PersonnelPanel/BuildingsTab");
+        var cards = Object.FindObjectsOfType<BuildingCardUI>().Select(c => c.nameText.text).ToList();
+        Assert.Equal(new[] { "Office 1 (Office)", "Office 2 (Office)" }, cards);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ALevelAndALargeCageOpenTheLaboratoryCard()
+    {
+        Run("click Canvas/HUD/ShopButton");
+        Assert.False(Active("Canvas/ShopPanel/Buildings/Office/Lock"));
+        Assert.True(Active("Canvas/ShopPanel/Buildings/Laboratory/Lock"));
+
+        Build("Storage");
+        Build("Office");
+        Upgrade("Office");
+        Run("click Canvas/HUD/ShopButton");
+        Assert.True(Active("Canvas/ShopPanel/Buildings/Laboratory/Lock"));
+
+        Build("MediumCage");
+        Run("click Canvas/HUD/ShopButton");
+        Assert.True(Active("Canvas/ShopPanel/Buildings/Laboratory/Lock"));
+
+        Build("LargeCage");
+        Run("click Canvas/HUD/ShopButton");
+        Assert.False(Active("Canvas/ShopPanel/Buildings/Laboratory/Lock"));
+    }
+
+    [Fact]
+    public void RasOpensOnceAnOfficeAStorageAndAFridgeReachLevelTwo()
+    {
+        Build("Office");
+        Build("Storage");
+        Build("Fridge");
+        Upgrade("Office");
+        Upgrade("Storage");
+        Run("click Canvas/HUD/ShopButton");
+        Assert.True(Active("Canvas/ShopPanel/Buildings/RAS/Lock"));
+
+        Upgrade("Fridge");
+        Run("click Canvas/HUD/ShopButton");
+        Assert.False(Active("Canvas/ShopPanel/Buildings/RAS/Lock"));
+    }
+
+    [Fact]
+    public void EachBuildingOpensItsPanelAndAnUpgradeCostsHalfThenAllOfThePrice()
+    {
+        foreach (var name in new[] { "SmallCage", "LargeCage", "ExtraLargeCage", "RAS", "Office", "Storage", "PackagingUnit", "Laboratory" })
+        {
+            var building = Build(name);
+            Run($"click World/Grid/{name}(Clone)");
+            Assert.Equal(building.buildingName, Text("Canvas/BuildingPanel/General/Name"));
+            Assert.Equal(building.buildingType != BuildingCategory.Cage && building.buildingType != BuildingCategory.RAS,
+                Active("Canvas/BuildingPanel/General/UpgradeButton"));
+            Run("click Canvas/BuildingPanel/General/CloseButton");
+        }
+        NoErrors();
+
+        var fridge = Build("Fridge");
+        Assert.Equal(720000f, fridge.maxFridgeCapacityKg);
+        Run("click World/Grid/Fridge(Clone)");
+        Assert.Equal("Upgrade Cost: 6,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
+        Run("click Canvas/BuildingPanel/General/UpgradeButton");
+        Assert.Equal(2, fridge.level);
+        Assert.Equal(940000f, fridge.maxFridgeCapacityKg);
+        Assert.Equal(100000 - 6000, PlayerManager.Instance.currentMoney);
+
+        Run("click World/Grid/Fridge(Clone)");
+        Assert.Equal("Upgrade Cost: 12,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
+        Run("click Canvas/BuildingPanel/General/UpgradeButton");
+        Assert.Equal(3, fridge.level);
+        Assert.Equal(1160000f, fridge.maxFridgeCapacityKg);
+        Assert.Equal(100000 - 18000, PlayerManager.Instance.currentMoney);
+
+        Run("click World/Grid/Fridge(Clone)");
+        Assert.Equal("Max Level Reached", Text("Canvas/BuildingPanel/General/UpgradeCost"));
+    }
+
+    [Fact]
+    public void AnUpgradeWithoutTheMoneyChangesNothing()
+    {
+        Build("Storage");
+        var office = Build("Office");
+        PlayerManager.Instance.SetMoney(1000);
+
+        Run("click World/Grid/Office(Clone)");
+        Assert.Equal("Not enough coins (4,000 needed)", Text("Canvas/BuildingPanel/General/UpgradeCost"));
+        Assert.StartsWith("not clickable", Run("click Canvas/BuildingPanel/General/UpgradeButton"));
+        Assert.Equal(1, office.level);
+        Assert.Equal(1000, PlayerManager.Instance.currentMoney);
+    }
+
+    [Fact]
+    public void EachDayTheBuildingsEnergyAndGhgReachTheAccount()
+    {
+        Build("SmallCage");
+        Build("Office");
+        Build("Fridge");
+        Days(1);
+
+        // An empty cage uses nothing; an office 2 and a fridge 10 a day, each within 8% (GHG 0.5 and 3, 6%).
+        var player = PlayerManager.Instance;
+        Assert.InRange(player.totalEnergyConsumed, 12f * 0.92f, 12f * 1.08f);
+        Assert.InRange(player.GetTotalGHGEmissions(), 3.5f * 0.94f, 3.5f * 1.06f);
+        Assert.Equal($"Energy: {player.totalEnergyConsumed:N0}", Text("Canvas/HUD/Energy"));
+        Assert.Equal($"Today energy: {player.totalEnergyConsumed:N0}", Text("Canvas/HUD/TodayEnergy"));
+    }
+
+    [Fact]
+    public void AHubBacksTheBuildingsItIsGivenAndSpotlightsLightTheFarm()
+    {
+        Build("Storage");
+        var cage = Build("SmallCage");
+        var hub = Build("GeneratorHub").GetComponent<GeneratorHub>();
+
+        Run("click World/Grid/GeneratorHub(Clone)");
+        Assert.Equal("Generator Hub (Capacity 6)", Text("Canvas/GeneratorHub/Panel/Title"));
+        Assert.Equal("Small Cage", Text("Canvas/GeneratorHub/Panel/Available/GeneratorRow(Clone)/Name"));
+        Run("click Canvas/GeneratorHub/Panel/Available/GeneratorRow(Clone)/AssignButton");
+        Assert.True(hub.IsBacking(cage));
+        Assert.Equal("Small Cage", Text("Canvas/GeneratorHub/Panel/Assigned/GeneratorRow(Clone)/Name"));
+        Run("click Canvas/GeneratorHub/Panel/Assigned/GeneratorRow(Clone)/RemoveButton");
+        Assert.False(hub.IsBacking(cage));
+
+        var lights = FarmLightsController.Instance;
+        Assert.False(lights.IsLightingOn());
+        BuyItems("SpotlightSystem");
+        Assert.True(Host.Find("World/FarmLights/LightsRig").activeSelf);
+        Assert.True(lights.IsLightingOn());
+        Assert.Equal(100000 - 1800, PlayerManager.Instance.currentMoney);
+        Assert.StartsWith("not clickable", Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Items/SpotlightSystem"));
+    }
+
+    [Fact]
+    public void AnOutageStopsAutoFeedersUnlessAHubBacksThem()
+    {
+        Build("Storage");
+        var cage = Build("SmallCage");
+        var hub = Build("GeneratorHub").GetComponent<GeneratorHub>();
+        ItemManager.Instance.AssignItemToBuilding(new ItemData { itemName = "Auto Feeder", kind = ItemKind.AutoFeeder }, cage);
+        var power = PowerManager.Instance;
+        Assert.True(power.AreAutoFeedersEnabled(cage));
+
+        Run("click Trigger Power Shortage (1 day)");
+        Assert.True(power.IsOutageActive);
+        Assert.False(power.AreAutoFeedersEnabled(cage));
+        hub.Assign(cage);
+        Assert.True(power.AreAutoFeedersEnabled(cage));
+
+        hub.Unassign(cage);
+        Days(1);
+        Assert.False(power.IsOutageActive);
+        Assert.True(power.AreAutoFeedersEnabled(cage));
+    }
+
+    [Fact]
+    public void AnItemIsBoughtFittedAndTakenOffAndAStormTornNetIsRepaired()
+    {
+        Build("Storage");
+        var cage = Build("SmallCage");
+        BuyItems("AutoFeeder", "Fishnet");
+        Assert.Equal(100000 - 5000, PlayerManager.Instance.currentMoney);
+
+        const string items = "Canvas/BuildingPanel/General/Items";
+        Run("click World/Grid/SmallCage(Clone)", $"click {items}/NoItem/AddItemButton");
+        Assert.Equal("Fishnet", Text($"{items}/ItemList/List/ItemButton(Clone)/Image/ItemNameText"));
+        Run($"click {items}/ItemList/List/ItemButton(Clone)");
+        Run($"click {items}/AssignedItems/AddItemCard(Clone)/AddButton", $"click {items}/ItemList/List/ItemButton(Clone)");
+        Assert.True(cage.GetComponent<BuildingCapabilities>().autoFeedersInstalled);
+        Assert.True(cage.HasItem(ItemKind.Fishnet));
+
+        Run("click Trigger Storm NOW", "click World/Grid/SmallCage(Clone)");
+        var net = cage.GetItemsOfKind(ItemKind.Fishnet)[0];
+        Assert.InRange(net.netHealthPercent, 55f, 80f);
+        Assert.Equal($"{net.netHealthPercent:F0}%", Text("Canvas/BuildingPanel/General/FishnetHealth/Text"));
+        Run("click Canvas/BuildingPanel/General/RepairFishnetButton");
+        Assert.Equal(100f, net.netHealthPercent);
+        Assert.False(Active("Canvas/BuildingPanel/General/RepairFishnetButton"));
+
+        Assert.Equal("Fishnet", Text($"{items}/AssignedItems/ItemRow(Clone)/Name"));
+        Run($"click {items}/AssignedItems/ItemRow(Clone)/UnassignButton");
+        Assert.False(cage.HasItem(ItemKind.Fishnet));
+        Assert.Equal("Auto Feeder", Text($"{items}/AssignedItems/ItemRow(Clone)/Name"));
+        Run($"click {items}/AssignedItems/ItemRow(Clone)/UnassignButton");
+        Assert.False(cage.GetComponent<BuildingCapabilities>().autoFeedersInstalled);
+        Assert.Equal(2, ItemManager.Instance.GetAvailableItems().Count);
+    }
+
+    [Fact]
+    public void AStormDamagesABuildingItsMarkerShowsAndTheFixButtonRepairsIt()
+    {
+        var office = Build("Office");
+        Run("click Trigger Storm NOW");
+        Days(1);
+        Assert.NotNull(Host.Find("World/Grid/Office(Clone)/RepairIndicator(Clone)"));
+
+        Run("click World/Grid/Office(Clone)");
+        Assert.Equal("98%", Text("Canvas/BuildingPanel/General/Health"));
+        Run("click Canvas/BuildingPanel/General/FixButton");
+        Assert.Equal(100f, office.GetComponent<BuildingHealth>().healthPercent);
+        Assert.False(Active("Canvas/BuildingPanel/General/FixButton"));
+        Days(1);
+        Run("wait 0.1");
+        Assert.Null(Host.Find("World/Grid/Office(Clone)/RepairIndicator(Clone)"));
+    }
+
+    [Fact]
+    public void MonthlyBillsComeWithTheAlertDotAndOneIsPaidFromTheList()
+    {
+        Build("Office");
+        Days(31);
+        Assert.True(Active("Canvas/HUD/BillsButton/AlertDot"));
+
+        Run("click Canvas/HUD/BillsButton");
+        var rows = Object.FindObjectsOfType<BillUI>().Select(b => b.labelText.text + ": " + b.amountText.text).ToList();
+        Assert.Equal(3, rows.Count);
+        Assert.Contains("Taxes: 500 coins", rows);
+        Assert.Contains("Office Maintenance: 96 coins", rows);
+        Assert.StartsWith("Energy Bill: ", rows[0]);
+
+        int money = PlayerManager.Instance.currentMoney;
+        int energyBill = BillingManager.Instance.activeBills[0].amount;
+        Run("click Canvas/BillsPanel/List/BillRow(Clone)/PayButton");
+        Assert.Equal(money - energyBill, PlayerManager.Instance.currentMoney);
+        Assert.Equal(2, Object.FindObjectsOfType<BillUI>().Length);
+        Assert.True(Active("Canvas/HUD/BillsButton/AlertDot"));
+    }
+
+    [Fact]
+    public void AnUnpaidBillRisesAfterThreeMonthsAndGetsItsFinalWarningAfterAYear()
+    {
+        Days(31);
+        var taxes = BillingManager.Instance.activeBills.Single();
+        Days(89);
+        Assert.Equal(BillStage.Normal, taxes.stage);
+        Days(1);
+        Assert.Equal(BillStage.Increased, taxes.stage);
+        Assert.Equal(620, taxes.amount);
+
+        Days(274);
+        Assert.Equal(BillStage.Increased, taxes.stage);
+        Days(1);
+        Assert.Equal(BillStage.FinalWarning, taxes.stage);
+        Assert.Equal(GameTimeManager.Instance.AbsoluteDay + 25, taxes.dueDay);
+    }
+
+    [Fact]
+    public void TouchesPanAndZoomTheCameraWithinItsBoundsAndTheResetButtonPutsItBack()
+    {
+        var camera = Host.Find("World/Main Camera");
+        var cam = camera.GetComponent<Camera>();
+        Run("drag 500 500 400 500");
+        Assert.Equal(100f * 0.5f / 30f, (camera.transform.position - new Vector3(0f, 30f, 0f)).magnitude, 3);
+
+        Run("drag 100 100 9100 100", "drag 100 100 100 9100");
+        var p = camera.transform.position;
+        Assert.Equal(40f, Mathf.Abs(p.x), 3);
+        Assert.Equal(40f, Mathf.Abs(p.z), 3);
+
+        Run("drag 400 500 300 500 600 500 700 500");
+        Assert.Equal(40f, cam.fieldOfView, 3);
+        Run("drag 400 500 0 500 600 500 1000 500");
+        Assert.Equal(15f, cam.fieldOfView);
+
+        Run("click Canvas/HUD/ResetCameraButton", "wait 0.1");
+        Assert.Equal(new Vector3(0f, 30f, 0f), camera.transform.position);
+    }
+}

@@ -1,0 +1,153 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Staff: hiring and firing, buildings and shifts, daily energy and mood, in the main scene.</summary>
+public class StaffTests : GameTest
+{
+    const string Card = "Canvas/PersonnelPanel/Personnel/Content/WorkerCard(Clone)";
+
+    public StaffTests()
+    {
+        PlayerPrefs.SetString("Backend.ApiBaseUrl", "http://127.0.0.1:9/api");
+        GameSession.Instance.SetLocation("Reno");
+        GameSession.Instance.SetFish("Corvina");
+        SceneManager.LoadScene("MainGame_Scene");
+        Run("wait 0.1");
+    }
+
+    static string Text(string path)
+    {
+        return Host.Find(path).GetComponent<TMP_Text>().text;
+    }
+
+    static Building Build(string name)
+    {
+        Run("click Canvas/HUD/ShopButton", $"click Canvas/ShopPanel/Buildings/{name}/ChooseButton",
+            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
+        return BuildingManager.Instance.allBuildings.Last();
+    }
+
+    static PersonnelData Hire(PersonnelType type)
+    {
+        Run("click Canvas/HUD/PersonnelButton", $"click Canvas/PersonnelPanel/Hire/{type}/HireButton");
+        return PersonnelManager.Instance.allPersonnel.Last();
+    }
+
+    [Fact]
+    public void HiredStaffGetNumberedCardsASeniorRoleIsHiredOnceAndFiringDropsTheCard()
+    {
+        var diver = Hire(PersonnelType.Diver);
+        var sales = Hire(PersonnelType.AdminSales);
+        Hire(PersonnelType.Diver);
+
+        Assert.Equal(new[] { "Diver 1", "Sales Admin", "Diver 2" }, PersonnelManager.Instance.allPersonnel.Select(p => p.name));
+        Assert.Equal(1500, sales.salary);
+        Assert.Equal(PersonnelState.Available, diver.state);
+        Assert.Equal("not clickable: Canvas/PersonnelPanel/Hire/AdminSales/HireButton\n",
+            Run("click Canvas/PersonnelPanel/Hire/AdminSales/HireButton"));
+        Assert.Equal("Diver 1", Text(Card + "/Name"));
+        Assert.Equal(3, Object.FindObjectsOfType<WorkerCardUI>().Length);
+
+        Run($"click {Card}/FireButton");
+        Assert.Equal(new[] { "Sales Admin", "Diver 2" }, PersonnelManager.Instance.allPersonnel.Select(p => p.name));
+        Assert.Equal("Sales Admin", Text(Card + "/Name"));
+        Assert.Equal(2, Object.FindObjectsOfType<WorkerCardUI>().Length);
+        Assert.Equal((3, 1), (ScoreboardSystem.Instance.staffHiredTotal, ScoreboardSystem.Instance.staffLostTotal));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AWorkerTakesANightShiftAtThePackagingUnitAndADiverACage()
+    {
+        Build("Fridge");
+        var packaging = Build("PackagingUnit");
+        var cage = Build("SmallCage");
+        var worker = Hire(PersonnelType.SimpleWorker);
+
+        Run($"set {Card}/BuildingDropdown 1");
+        Assert.True(Host.Find(Card + "/ShiftPanel").activeSelf);
+        Run($"set {Card}/ShiftPanel/ShiftDuration 2", $"set {Card}/ShiftPanel/ShiftStart 23", $"click {Card}/ApplyButton");
+        Assert.Equal((22, 30), (packaging.personnelShifts.Single().startHour, packaging.personnelShifts.Single().endHour));
+        Assert.Equal(PersonnelState.Assigned, worker.state);
+        Assert.Equal(8, packaging.GetCoveredShiftHoursPerDay());
+
+        Run($"click {Card}/FireButton");
+        var diver = Hire(PersonnelType.Diver);
+        Run($"set {Card}/BuildingDropdown 1", $"click {Card}/ApplyButton");
+        Assert.Equal(new[] { cage }, diver.assignedBuildings);
+        Assert.True(cage.HasRealAssignedPersonnel());
+        Assert.Empty(packaging.personnelShifts);
+
+        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/SmallCage(Clone)", "click Canvas/BuildingPanel/General/Tabs/StaffTab");
+        Assert.Equal("Diver 1", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AShiftThatOverlapsAnotherIsNotOfferedAndIsRefusedOnApply()
+    {
+        Build("Fridge");
+        var packaging = Build("PackagingUnit");
+        var first = Hire(PersonnelType.SimpleWorker);
+        var second = Hire(PersonnelType.SimpleWorker);
+        var cards = Object.FindObjectsOfType<WorkerCardUI>();
+        foreach (var card in cards)
+        {
+            card.buildingDropdown.dropdown.value = 1;
+            card.shiftDurationDropdown.value = 2;
+        }
+        cards[0].shiftStartDropdown.value = 23;
+        cards[1].shiftStartDropdown.value = 1;
+        cards[0].applyButton.onClick.Invoke();
+
+        // Second card was filled before the first shift (22:00-06:00) existed: its 00:00 start is refused.
+        cards[1].applyButton.onClick.Invoke();
+        Assert.Equal(new[] { first }, packaging.personnelShifts.Select(s => s.worker));
+        Assert.Equal(PersonnelState.Available, second.state);
+
+        // Filled again for ten hours, it offers only the starts that end by 22:00.
+        cards[1].shiftDurationDropdown.value = 3;
+        Assert.Equal(Enumerable.Range(6, 7).Select(h => $"{h:00}:00"), cards[1].shiftStartDropdown.options.Skip(1).Select(o => o.text));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ShiftsPastMidnightOverlapTheEarlyHoursOfTheNextDay()
+    {
+        var night = new Building.PersonnelShiftSlot { startHour = 22, endHour = 30 };
+        Assert.True(night.Overlaps(2, 6));
+        Assert.True(night.Overlaps(20, 23));
+        Assert.False(night.Overlaps(6, 14));
+        Assert.True(new Building.PersonnelShiftSlot { startHour = 0, endHour = 6 }.Overlaps(20, 28));
+        Assert.False(new Building.PersonnelShiftSlot { startHour = 6, endHour = 14 }.Overlaps(20, 28));
+    }
+
+    [Fact]
+    public void WorkDrainsEnergyARestDayRestoresItAndAnUnpaidSalaryCostsMood()
+    {
+        var office = Build("Office");
+        var admin = Hire(PersonnelType.Admin);
+        var idle = Hire(PersonnelType.Electrician);
+        Run($"set {Card}/BuildingDropdown 1", $"click {Card}/ApplyButton");
+        Assert.Same(admin, office.assignedPersonnel);
+        idle.energy = 50f;
+
+        var time = GameTimeManager.Instance;
+        time.AdvanceOneDay();
+        Assert.Equal(100f - 100f / 7f, admin.energy, 3);
+        Assert.Equal((100f, 100f), (admin.mood, idle.energy));
+
+        time.Day = 31;
+        time.AdvanceOneDay();
+        Assert.Contains(BillingManager.Instance.activeBills, b => b.label == "Admin 1 Salary" && b.amount == 1200);
+        Assert.Equal(95f, admin.mood);
+        Assert.Equal(95f, idle.mood);
+
+        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/Office(Clone)");
+        Assert.Equal("95%", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
+        Assert.Empty(Engine.Errors);
+    }
+}
