@@ -80,6 +80,7 @@ public static partial class Scenes
         var bills = Ui.Add<BillingListUI>(billsPanel);
         bills.billsContainer = Ui.Obj("List", billsPanel.transform).transform;
         bills.billPrefab = billRowPrefab;
+        mainHud.Find("BillsButton").GetComponent<Button>().onClick.AddListener(bills.RefreshBills);
     }
 
     /// <summary>
@@ -300,8 +301,9 @@ public static partial class Scenes
 
     /// <summary>
     /// The building panel: its general part (name, info, upgrade, health and fix, fishnet repair, close) and six
-    /// tabs whose panels are the fish, staff, feed, items, diagnosis and reports views. The items view is filled
-    /// here; the fish, feed, staff and lab areas give the rest their content.
+    /// tabs whose panels are the fish, staff, feed, items, diagnosis and reports views (each tab's Button1..6 is
+    /// its Focus mark, which opening a building turns off). The items view is filled here; the fish, feed, staff
+    /// and lab areas give the rest their content.
     /// </summary>
     static void BuildBuildingPanel()
     {
@@ -335,7 +337,7 @@ public static partial class Scenes
             buttons[i] = Ui.Button(menu.transform, tab + "Tab", () => menu.ActivatePanels(tab));
             Ui.Text(buttons[i].transform, "Label", tab);
             Ui.Set(menu, "Panel" + (i + 1), panels[i].gameObject);
-            Ui.Set(menu, "Button" + (i + 1), buttons[i].gameObject);
+            Ui.Set(menu, "Button" + (i + 1), Ui.Obj("Focus", buttons[i].transform));
         }
         menu.menuButtons = buttons;
         menu.normalTextColor = Color.white;

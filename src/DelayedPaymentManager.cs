@@ -54,7 +54,7 @@ public class DelayedPaymentManager : MonoBehaviour, ISimulatable
         {
             GameObject row = Instantiate(paymentRowPrefab, paymentListContainer);
             payment.slider = row.GetComponent<Slider>();
-            payment.label = row.GetComponentInChildren<TMP_Text>();
+            payment.label = row.GetComponentInChildren<TMP_Text>(true);
         }
 
         pendingPayments.Add(payment);

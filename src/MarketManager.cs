@@ -143,9 +143,9 @@ public class MarketManager : MonoBehaviour, ISimulatable
             MarketEntry entry = activeMarketEntries[i];
             int index = i;
             GameObject row = Instantiate(entryRowPrefab, entryListContainer);
-            row.GetComponentInChildren<TMP_Text>().text =
+            row.GetComponentInChildren<TMP_Text>(true).text =
                 $"{entry.fishData.fishName} x{entry.fishData.fishCount:N0} ({entry.fishData.totalBiomassKg:N0} kg) - day {entry.marketDays}, {entry.buyers.Count} buyers";
-            row.GetComponentInChildren<Button>().onClick.AddListener(() => SelectEntry(index));
+            row.GetComponentInChildren<Button>(true).onClick.AddListener(() => SelectEntry(index));
         }
 
         if (selectedMarketIndex >= activeMarketEntries.Count) return;
@@ -156,9 +156,9 @@ public class MarketManager : MonoBehaviour, ISimulatable
             MarketBuyerData buyer = selected.buyers[i];
             int index = i;
             GameObject row = Instantiate(buyerRowPrefab, buyerListContainer);
-            row.GetComponentInChildren<TMP_Text>().text =
+            row.GetComponentInChildren<TMP_Text>(true).text =
                 $"{buyer.buyerName}: {GetOfferAmount(selected, buyer):N0} coins, paid in {buyer.paymentDelay} days, leaves in {buyer.lifetime - buyer.daysAlive} days";
-            row.GetComponentInChildren<Button>().onClick.AddListener(() => AcceptBuyer(index));
+            row.GetComponentInChildren<Button>(true).onClick.AddListener(() => AcceptBuyer(index));
         }
     }
 }

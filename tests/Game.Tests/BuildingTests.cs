@@ -53,11 +53,6 @@ public class BuildingTests : GameTest
         for (int i = 0; i < count; i++) GameTimeManager.Instance.AdvanceOneDay();
     }
 
-    static void NoErrors()
-    {
-        Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
-    }
-
     [Fact]
     public void AChosenBuildingStandsOnTheGridNamedAndNumberedAndCancelDropsTheChoice()
     {
@@ -140,7 +135,7 @@ public class BuildingTests : GameTest
                 Active("Canvas/BuildingPanel/General/UpgradeButton"));
             Run("click Canvas/BuildingPanel/General/CloseButton");
         }
-        NoErrors();
+        Assert.Empty(Engine.Errors);
 
         var fridge = Build("Fridge");
         Assert.Equal(720000f, fridge.maxFridgeCapacityKg);
@@ -190,6 +185,32 @@ public class BuildingTests : GameTest
         Assert.InRange(player.GetTotalGHGEmissions(), 3.5f * 0.94f, 3.5f * 1.06f);
         Assert.Equal($"Energy: {player.totalEnergyConsumed:N0}", Text("Canvas/HUD/Energy"));
         Assert.Equal($"Today energy: {player.totalEnergyConsumed:N0}", Text("Canvas/HUD/TodayEnergy"));
+    }
+
+    [Fact]
+    public void TheAccountFollowsAPurchaseASaleAndTheEnergyUsedIntoTheMonthlyEnergyBill()
+    {
+        Build("Storage");
+        Build("Fridge");
+        var player = PlayerManager.Instance;
+        BuyItems("Thermometer");
+        Assert.Equal("99,500 coins", Text("Canvas/HUD/Money"));
+
+        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/FishTab", "click Canvas/ShopPanel/Fish/BuyButton",
+            "click Canvas/ShopPanel/CloseButton");
+        int beforeSale = player.currentMoney;
+        Assert.True(beforeSale < 99500);
+        Run("click World/Grid/Storage(Clone)", "click Canvas/BuildingPanel/General/Fish/FishInfo/List/StorageFishRow(Clone)/SellButton");
+        Assert.True(player.currentMoney > beforeSale);
+        Assert.Equal($"{player.currentMoney:N0} coins", Text("Canvas/HUD/Money"));
+
+        // January's last day adds a storage's 3 and a fridge's 10 (each within 8%) before February's bills.
+        Days(30);
+        float energy = player.totalEnergyConsumed;
+        Days(1);
+        var bill = BillingManager.Instance.activeBills.Single(b => b.type == BillType.Energy);
+        Assert.InRange(bill.amount, Mathf.RoundToInt((energy + 13f * 0.92f) * 0.12f), Mathf.RoundToInt((energy + 13f * 1.08f) * 0.12f));
+        Assert.Equal(0f, player.totalEnergyConsumed);
     }
 
     [Fact]
@@ -296,14 +317,13 @@ public class BuildingTests : GameTest
         Build("Office");
         Days(31);
         Assert.True(Active("Canvas/HUD/BillsButton/AlertDot"));
-
-        Run("click Canvas/HUD/BillsButton");
-        var rows = Object.FindObjectsOfType<BillUI>().Select(b => b.labelText.text + ": " + b.amountText.text).ToList();
+        var rows = Object.FindObjectsOfType<BillUI>(true).Select(b => b.labelText.text + ": " + b.amountText.text).ToList();
         Assert.Equal(3, rows.Count);
         Assert.Contains("Taxes: 500 coins", rows);
         Assert.Contains("Office Maintenance: 96 coins", rows);
         Assert.StartsWith("Energy Bill: ", rows[0]);
 
+        Run("click Canvas/HUD/BillsButton");
         int money = PlayerManager.Instance.currentMoney;
         int energyBill = BillingManager.Instance.activeBills[0].amount;
         Run("click Canvas/BillsPanel/List/BillRow(Clone)/PayButton");

@@ -1,34 +1,12 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Staff: hiring and firing, buildings and shifts, daily energy and mood, in the main scene.</summary>
-public class StaffTests : GameTest
+public class StaffTests : FarmTest
 {
     const string Card = "Canvas/PersonnelPanel/Personnel/Content/WorkerCard(Clone)";
-
-    public StaffTests()
-    {
-        PlayerPrefs.SetString("Backend.ApiBaseUrl", "http://127.0.0.1:9/api");
-        GameSession.Instance.SetLocation("Reno");
-        GameSession.Instance.SetFish("Corvina");
-        SceneManager.LoadScene("MainGame_Scene");
-        Run("wait 0.1");
-    }
-
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    static Building Build(string name)
-    {
-        Run("click Canvas/HUD/ShopButton", $"click Canvas/ShopPanel/Buildings/{name}/ChooseButton",
-            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
-        return BuildingManager.Instance.allBuildings.Last();
-    }
 
     static PersonnelData Hire(PersonnelType type)
     {
@@ -56,7 +34,7 @@ public class StaffTests : GameTest
         Assert.Equal("Sales Admin", Text(Card + "/Name"));
         Assert.Equal(2, Object.FindObjectsOfType<WorkerCardUI>().Length);
         Assert.Equal((3, 1), (ScoreboardSystem.Instance.staffHiredTotal, ScoreboardSystem.Instance.staffLostTotal));
-        Assert.Empty(Engine.Errors);
+        NoErrors();
     }
 
     [Fact]
@@ -83,7 +61,7 @@ public class StaffTests : GameTest
 
         Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/SmallCage(Clone)", "click Canvas/BuildingPanel/General/Tabs/StaffTab");
         Assert.Equal("Diver 1", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
-        Assert.Empty(Engine.Errors);
+        NoErrors();
     }
 
     [Fact]
@@ -111,7 +89,7 @@ public class StaffTests : GameTest
         // Filled again for ten hours, it offers only the starts that end by 22:00.
         cards[1].shiftDurationDropdown.value = 3;
         Assert.Equal(Enumerable.Range(6, 7).Select(h => $"{h:00}:00"), cards[1].shiftStartDropdown.options.Skip(1).Select(o => o.text));
-        Assert.Empty(Engine.Errors);
+        NoErrors();
     }
 
     [Fact]
@@ -148,6 +126,6 @@ public class StaffTests : GameTest
 
         Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/Office(Clone)");
         Assert.Equal("95%", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
-        Assert.Empty(Engine.Errors);
+        NoErrors();
     }
 }

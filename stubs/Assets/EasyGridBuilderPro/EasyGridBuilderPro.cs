@@ -1,4 +1,4 @@
-// Stand-in for the asset-store package Easy Grid Builder Pro: a grid of cells on the XZ plane. A shop button
+// Stand-in for the asset-store package Easy Grid Builder Pro: a grid of cells on the XZ (or XY) plane. A shop button
 // chooses a buildable, TriggerBuildablePlacementUI places it in the first free cell and SetGridModeReset drops
 // the choice; with enableSaveAndLoad the placed objects are written to and read back from a file named by
 // uniqueSaveName.
@@ -24,10 +24,13 @@ namespace SoulGames.EasyGridBuilderPro
         public bool enableSaveAndLoad = true;
         public string uniqueSaveName = "EasyGridBuilderPro_";
 
-        // GridLite keeps its one layer in gridXZ, GridPro its layers in gridXZList; this grid has one layer,
-        // held by both.
+        // GridLite keeps its one layer in gridXZ, GridPro its layers in gridXZList (gridXY and gridXYList on
+        // the XY axis); this grid has one layer, held by both.
         private GridXZ gridXZ;
         private List<GridXZ> gridXZList = new List<GridXZ>();
+        private GridXZ gridXY;
+        private List<GridXZ> gridXYList = new List<GridXZ>();
+        private GridXZ layer;
         private List<Transform> builtBuildableFreeObjectList = new List<Transform>();
 
         private BuildableGridObjectTypeSO activeBuildable;
@@ -41,8 +44,17 @@ namespace SoulGames.EasyGridBuilderPro
                 return;
             }
 
-            gridXZ = new GridXZ(gridWidth, gridLength);
-            gridXZList.Add(gridXZ);
+            layer = new GridXZ(gridWidth, gridLength);
+            if (gridAxis == GridAxis.XZ)
+            {
+                gridXZ = layer;
+                gridXZList.Add(layer);
+            }
+            else
+            {
+                gridXY = layer;
+                gridXYList.Add(layer);
+            }
         }
 
         /// <summary>
@@ -60,11 +72,11 @@ namespace SoulGames.EasyGridBuilderPro
                 return;
             }
 
-            for (int z = 0; z < gridXZ.GetLength(); z++)
+            for (int z = 0; z < layer.GetLength(); z++)
             {
-                for (int x = 0; x < gridXZ.GetWidth(); x++)
+                for (int x = 0; x < layer.GetWidth(); x++)
                 {
-                    if (gridXZ.GetGridObjectXZ(x, z).GetPlacedObject() == null)
+                    if (layer.GetGridObjectXZ(x, z).GetPlacedObject() == null)
                     {
                         Place(activeBuildable, x, z, 0);
                         return;
@@ -86,11 +98,11 @@ namespace SoulGames.EasyGridBuilderPro
             }
 
             GridSaveData data = new GridSaveData();
-            for (int x = 0; x < gridXZ.GetWidth(); x++)
+            for (int x = 0; x < layer.GetWidth(); x++)
             {
-                for (int z = 0; z < gridXZ.GetLength(); z++)
+                for (int z = 0; z < layer.GetLength(); z++)
                 {
-                    BuildableGridObject placed = gridXZ.GetGridObjectXZ(x, z).GetPlacedObject();
+                    BuildableGridObject placed = layer.GetGridObjectXZ(x, z).GetPlacedObject();
                     if (placed != null)
                     {
                         data.placedObjects.Add(placed.GetSaveObject());
@@ -115,7 +127,7 @@ namespace SoulGames.EasyGridBuilderPro
             foreach (BuildableGridObjectSaveObject saved in data.placedObjects)
             {
                 BuildableGridObjectTypeSO buildable = buildableGridObjectTypeSOList.Find(b => b.objectName == saved.objectName);
-                if (buildable != null && gridXZ.GetGridObjectXZ(saved.x, saved.z).GetPlacedObject() == null)
+                if (buildable != null && layer.GetGridObjectXZ(saved.x, saved.z).GetPlacedObject() == null)
                 {
                     Place(buildable, saved.x, saved.z, saved.rotation);
                 }
@@ -129,7 +141,7 @@ namespace SoulGames.EasyGridBuilderPro
             GameObject placed = Instantiate(buildable.prefab, position, Quaternion.Euler(0f, rotation, 0f), transform);
             BuildableGridObject gridObject = placed.AddComponent<BuildableGridObject>();
             gridObject.Setup(buildable, x, z);
-            gridXZ.GetGridObjectXZ(x, z).SetPlacedObject(gridObject);
+            layer.GetGridObjectXZ(x, z).SetPlacedObject(gridObject);
         }
     }
 }

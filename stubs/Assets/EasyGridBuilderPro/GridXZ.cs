@@ -1,4 +1,4 @@
-// Stand-in for the asset-store package Easy Grid Builder Pro: a layer of cells on the XZ plane.
+// Stand-in for the asset-store package Easy Grid Builder Pro: a layer of cells on the XZ (or XY) plane.
 namespace SoulGames.EasyGridBuilderPro
 {
     public class GridXZ
@@ -30,6 +30,11 @@ namespace SoulGames.EasyGridBuilderPro
         public GridObjectXZ GetGridObjectXZ(int x, int z)
         {
             return gridObjects[x, z];
+        }
+
+        public GridObjectXZ GetGridObjectXY(int x, int y)
+        {
+            return gridObjects[x, y];
         }
     }
 }
