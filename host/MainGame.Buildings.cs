@@ -293,9 +293,16 @@ public static partial class Scenes
             var buy = Ui.Button(items.transform, i.kind.ToString(), () => itemManager.BuyItemFromPrefab(prefab));
             Ui.Text(buy.transform, "Label", $"{i.name} ({i.price:N0} coins)");
         }
+        // The spotlights' button installs the farm lights once their purchase went through.
         var lights = mainWorld.GetComponentInChildren<FarmLightsController>();
         var spotlights = items.transform.Find(ItemKind.SpotlightSystem.ToString()).GetComponent<Button>();
-        spotlights.onClick.AddListener(lights.Activate);
+        spotlights.onClick.RemoveAllListeners();
+        spotlights.onClick.AddListener(() =>
+        {
+            int owned = itemManager.allItems.Count;
+            itemManager.BuyItemFromPrefab(itemPrefabs[ItemKind.SpotlightSystem]);
+            if (itemManager.allItems.Count > owned) lights.Activate();
+        });
         Ui.Set(lights, "buyButtons", new[] { spotlights });
     }
 

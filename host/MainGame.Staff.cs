@@ -41,7 +41,6 @@ public static partial class Scenes
             data.workerName = PersonnelNames[(int)type];
             data.salary = PersonnelSalaries[(int)type];
             data.portrait = Blank(type + "Portrait");
-            data.description = type.ToDisplayName();
             personnelPrefabs[(int)type] = prefab;
         }
         return personnelPrefabs;
@@ -276,7 +275,11 @@ public static partial class Scenes
             if (building.buildingType == BuildingCategory.Laboratory && building.GetComponent<LabController>() == null)
                 building.gameObject.AddComponent<LabController>();
             if (building.buildingType == BuildingCategory.Cage && building.GetComponent<CageDiseaseIndicator>() == null)
-                Ui.Set(building.gameObject.AddComponent<CageDiseaseIndicator>(), "iconRoot", Ui.Obj("DiseaseIcon", building.transform));
+            {
+                var icon = Ui.Obj("DiseaseIcon", building.transform);
+                Ui.Text(icon.transform, "Label", "Sick fish");
+                Ui.Set(building.gameObject.AddComponent<CageDiseaseIndicator>(), "iconRoot", icon);
+            }
         }
     }
 }

@@ -68,7 +68,7 @@ public class PersonnelUIEntry : MonoBehaviour
         }
         else if (data.IsShiftReady)
         {
-            infoText.text = $"Shift: {data.shiftStartHour:00}:00 -> {data.ShiftEndHour:00}:00";
+            infoText.text = $"Shift: {data.shiftStartHour:00}:00 -> {data.ShiftEndHour % 24:00}:00";
         }
         else
         {

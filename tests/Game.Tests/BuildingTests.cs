@@ -230,7 +230,12 @@ public class BuildingTests : GameTest
         Assert.False(hub.IsBacking(cage));
 
         var lights = FarmLightsController.Instance;
+        PlayerManager.Instance.SetMoney(1000);
+        BuyItems("SpotlightSystem");
+        Assert.False(lights.IsPurchased);
         Assert.False(lights.IsLightingOn());
+
+        PlayerManager.Instance.SetMoney(100000);
         BuyItems("SpotlightSystem");
         Assert.True(Host.Find("World/FarmLights/LightsRig").activeSelf);
         Assert.True(lights.IsLightingOn());

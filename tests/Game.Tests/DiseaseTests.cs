@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Disease in a pack, the lab's diagnosis and the treatments, in the main scene.</summary>
@@ -14,7 +15,7 @@ public class DiseaseTests : FarmTest
     static Building Lab()
     {
         Build("Office");
-        Run("click World/Grid/Office(Clone)", $"click {Panel}/UpgradeButton", $"click {Panel}/CloseButton");
+        Run("click World/Grid/Office(Clone)", $"click {Panel}/UpgradeButton");
         Build("LargeCage");
         var lab = Build("Laboratory");
         Staff(PersonnelType.Ichthyologist, 1);
@@ -131,7 +132,7 @@ public class DiseaseTests : FarmTest
     [Fact]
     public void AScientistsDiagnosisTakesThreeDaysAndLeavesAReport()
     {
-        var pack = InCage(20000);
+        InCage(20000);
         var lab = Lab();
         Days(4);
         Run("click World/Grid/Laboratory(Clone)", $"click {Panel}/Tabs/DiagnosisTab");

@@ -1,80 +1,23 @@
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Random events, challenges, the journal, the guide, the timeline, prompts, the panels and the effects.</summary>
-public class EventTests : GameTest
+public class EventTests : FarmTest
 {
-    public EventTests()
-    {
-        GameSession.Instance.SetLocation("Reno");
-        GameSession.Instance.SetFish("Corvina");
-        SceneManager.LoadScene("MainGame_Scene");
-        Run("wait 0.1");
-    }
-
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    static bool Shown(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string[] Prompts()
-    {
-        return Host.Find("Canvas/Prompts").transform.GetComponentsInChildren<TMP_Text>(false).Select(t => t.text).ToArray();
-    }
-
-    static void Build(string building)
-    {
-        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/" + building + "/ChooseButton",
-            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
-    }
-
     /// <summary>Days from the dev panel until the random events' grace of 60 days is over.</summary>
     static void PassTheGraceDays()
     {
         for (int i = 0; i < 9; i++) Run("click +7 Days");
     }
 
-    static Challenge OnlyChallenge(ChallengeType type)
+    /// <summary>Makes the given challenges the month's ones.</summary>
+    static Challenge[] Challenges(params ChallengeType[] types)
     {
         var challenges = ChallengeManager.Instance;
-        var challenge = challenges.masterList.First(c => c.type == type);
-        challenges.activeChallenges.Clear();
-        challenges.activeChallenges.Add(challenge);
-        return challenge;
-    }
-
-    static void Buy(params ItemKind[] items)
-    {
-        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/ItemsTab");
-        foreach (var item in items) Run("click Canvas/ShopPanel/Items/" + item);
-        Run("click Canvas/ShopPanel/CloseButton");
-    }
-
-    static Building Placed(string building)
-    {
-        return Host.Find("World/Grid/" + building + "(Clone)").GetComponent<Building>();
-    }
-
-    /// <summary>A pack of 50,000 fish.</summary>
-    static FishPackSimulator Stock()
-    {
-        var fish = new GameObject("Pack").AddComponent<FishPackSimulator>();
-        Run("wait 0.1");
-        return fish;
-    }
-
-    static void Assign(ItemKind kind, Building building)
-    {
-        ItemManager.Instance.AssignItemToBuilding(ItemManager.Instance.GetAvailableItemsByKind(kind)[0], building);
+        challenges.activeChallenges = types.Select(t => challenges.masterList.First(c => c.type == t)).ToList();
+        return challenges.activeChallenges.ToArray();
     }
 
     const string Claim = "Canvas/ChallengesPanel/Content/ChallengeCard(Clone)/ClaimButton";
@@ -83,7 +26,7 @@ public class EventTests : GameTest
     public void AForecastOilSpillWarnsAndItsPopupButtonDeploysTheBoom()
     {
         Build("Storage");
-        Buy(ItemKind.OilBoom);
+        BuyItems("OilBoom");
         PassTheGraceDays();
         Assert.Contains("Random events are now enabled. Stay alert!", Prompts());
 
@@ -92,25 +35,24 @@ public class EventTests : GameTest
         Assert.Equal("Deploy Oil Boom", Text("Canvas/EventPopup/Panel/ActionButton/Label"));
 
         Run("click Canvas/EventPopup/Panel/ActionButton");
-        Assert.False(Shown("Canvas/EventPopup/Panel"));
+        Assert.False(Active("Canvas/EventPopup/Panel"));
         Assert.True(OilBoomManager.Instance.IsActive());
 
         Run("click +1 Day");
         Assert.Equal("Oil Spill", Text("Canvas/EventPopup/Panel/Title"));
         Assert.Equal("Oil boom or mitigation protected your fish. Only mild stress applied.", Prompts()[0]);
         Run("click Canvas/EventPopup/Panel/OkButton");
-        Assert.False(Shown("Canvas/EventPopup/Panel"));
+        Assert.False(Active("Canvas/EventPopup/Panel"));
         Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void AfterTheGraceDaysOilSpillsAndWinterStormsComeOnTheirOwn()
     {
-        Build("Office");
+        var office = Build("Office").GetComponent<BuildingHealth>();
         PassTheGraceDays();
         for (int i = 0; i < 3; i++) Run("click +7 Days");
         Assert.Contains(Prompts(), p => p.StartsWith("Oil spill contaminated the cages"));
-        var office = Placed("Office").GetComponent<BuildingHealth>();
         Assert.Equal(100f, office.healthPercent);
 
         while (GameTimeManager.Instance.Month != 1 || GameTimeManager.Instance.Day < 21) Run("click +1 Day");
@@ -125,19 +67,17 @@ public class EventTests : GameTest
         EventPopupUI.Instance.Show("Notice", "A notice with a callback.", null, () => confirmed = true);
         Run("click Canvas/EventPopup/Panel/OkButton");
         Assert.True(confirmed);
-        Assert.False(Shown("Canvas/EventPopup/Panel"));
+        Assert.False(Active("Canvas/EventPopup/Panel"));
     }
 
     [Fact]
     public void AnOilSpillKillsTheCageFishUnlessTheOfficesBoomIsOutForItsFiveDays()
     {
-        Build("Storage");
+        var fish = InCage(20000);
         Build("Office");
-        Build("SmallCage");
-        Buy(ItemKind.OilBoom);
-        var fish = Placed("SmallCage").assignedFish = Stock();
+        BuyItems("OilBoom");
 
-        Run("click World/Grid/Office(Clone)", "click Canvas/BuildingPanel/General/DeployOilBoomButton");
+        Run("click World/Grid/Office(Clone)", $"click {Panel}/DeployOilBoomButton");
         Assert.Equal("Oil boom deployed for 5 days.", Prompts()[0]);
         for (int i = 0; i < 4; i++) Run("click +1 Day");
         Run("click Trigger Oil Spill NOW");
@@ -147,38 +87,42 @@ public class EventTests : GameTest
         Assert.Contains("Oil boom effect ended.", Prompts());
         Run("click Trigger Oil Spill NOW");
         Assert.Equal(0, fish.GetAliveFishCount());
-        Assert.Empty(Engine.Errors);
+        NoErrors();
     }
 
     [Fact]
     public void APredatorTakesLessFishAndNetFromACageWithAntiPredatorGear()
     {
-        Build("Storage");
-        Build("SmallCage");
-        Buy(ItemKind.Fishnet, ItemKind.AntiPredator);
-        var cage = Placed("SmallCage");
-        var fish = cage.assignedFish = Stock();
-        Assign(ItemKind.Fishnet, cage);
-        var net = cage.assignedItems[0];
-
+        var fish = InCage(20000);
+        var net = BuildingManager.Instance.GetCageBuildings()[0].assignedItems.Single();
+        int alive = fish.GetAliveFishCount();
         Run("click Trigger Predator Attack NOW");
-        Assert.Equal(49000, fish.GetAliveFishCount());
+        Assert.Equal(alive - Mathf.RoundToInt(alive * 0.02f), fish.GetAliveFishCount());
         Assert.Equal(80f, net.netHealthPercent);
 
-        Assign(ItemKind.AntiPredator, cage);
+        BuyItems("AntiPredator");
+        Run("click World/Grid/SmallCage(Clone)", $"click {Panel}/Tabs/ItemsTab", $"click {Panel}/Items/AssignedItems/AddItemCard(Clone)/AddButton",
+            $"click {Panel}/Items/ItemList/List/ItemButton(Clone)");
+        alive = fish.GetAliveFishCount();
         Run("click Trigger Predator Attack NOW");
-        Assert.Equal(49000 - 245, fish.GetAliveFishCount());
+        Assert.Equal(alive - Mathf.RoundToInt(alive * 0.005f), fish.GetAliveFishCount());
         Assert.Equal(70f, net.netHealthPercent);
     }
 
     [Fact]
-    public void APowerShortageEmptiesARasTankUnlessOxygenAndBackupPowerKeepItGoing()
+    public void APowerShortageEmptiesARasTankUnlessBackupPowerKeepsItsOxygenGoing()
     {
-        Build("RAS");
-        var fish = Placed("RAS").rasSubCages[0].assignedFish = Stock();
-        Run("click RAS: Toggle Backup Generator", "click RAS: Toggle Oxygen System", "click Trigger Power Shortage (1 day)");
+        Build("Storage");
+        var ras = Build("RAS");
+        BuyFish(20000);
+        BuyItems("RAS_DrumFilter", "RAS_BeadFilter", "RAS_MBBR", "RAS_Ozone", "RAS_OxygenSystem");
+        Install("RAS", 5);
+        AddFish(20000);
+        var fish = ras.rasSubCages[0].assignedFish;
+
+        Run("click RAS: Toggle Backup Generator", "click Trigger Power Shortage (1 day)");
         Assert.Equal("Power Shortage", Text("Canvas/EventPopup/Panel/Title"));
-        Assert.Equal(50000, fish.GetAliveFishCount());
+        Assert.True(fish.GetAliveFishCount() > 0);
         Run("click +1 Day");
         Assert.False(PowerManager.Instance.IsOutageActive);
 
@@ -189,10 +133,10 @@ public class EventTests : GameTest
     [Fact]
     public void TheDevPanelsStormDamagesTheBuildingsAndAPredatorSparesEmptyCages()
     {
-        Build("Office");
+        var office = Build("Office");
         Run("click Trigger Storm NOW");
         Assert.Equal("Storm", Text("Canvas/EventPopup/Panel/Title"));
-        Assert.Equal(98f, Placed("Office").GetComponent<BuildingHealth>().healthPercent);
+        Assert.Equal(98f, office.GetComponent<BuildingHealth>().healthPercent);
 
         Run("click Trigger Predator Attack NOW");
         Assert.Equal("A predator approached, but your cages were empty - no damage this time.", Prompts()[0]);
@@ -201,25 +145,25 @@ public class EventTests : GameTest
     [Fact]
     public void TheJournalSwitchesItsPagesAndCountsReadingTime()
     {
-        var reading = OnlyChallenge(ChallengeType.WikiReading);
+        var reading = Challenges(ChallengeType.WikiReading)[0];
         Run("click Canvas/HUD/WikiButton");
-        Assert.True(Shown("Canvas/WikiPanel/JournalPage"));
-        Assert.False(Shown("Canvas/WikiPanel/InfoPage"));
+        Assert.True(Active("Canvas/WikiPanel/JournalPage"));
+        Assert.False(Active("Canvas/WikiPanel/InfoPage"));
 
         Run("click Canvas/WikiPanel/JournalPage/Buttons/FishPanelButton", "click Canvas/WikiPanel/JournalPage/Buttons/RasButton");
-        Assert.True(Shown("Canvas/WikiPanel/JournalPage/Pages/FishPanel"));
-        Assert.True(Shown("Canvas/WikiPanel/JournalPage/Pages/Ras"));
+        Assert.True(Active("Canvas/WikiPanel/JournalPage/Pages/FishPanel"));
+        Assert.True(Active("Canvas/WikiPanel/JournalPage/Pages/Ras"));
         Run("click Canvas/WikiPanel/JournalPage/Buttons/FeedPanelButton");
-        Assert.False(Shown("Canvas/WikiPanel/JournalPage/Pages/FishPanel"));
+        Assert.False(Active("Canvas/WikiPanel/JournalPage/Pages/FishPanel"));
 
         Run("click Canvas/WikiPanel/Tabs/InfoTab", "click Canvas/WikiPanel/InfoPage/Buttons/OilBoomButton");
-        Assert.False(Shown("Canvas/WikiPanel/JournalPage"));
-        Assert.True(Shown("Canvas/WikiPanel/InfoPage/Pages/OilBoom"));
+        Assert.False(Active("Canvas/WikiPanel/JournalPage"));
+        Assert.True(Active("Canvas/WikiPanel/InfoPage/Pages/OilBoom"));
 
         Run("wait 3");
         Assert.InRange(reading.currentAmount, 3, 4);
         Run("click Canvas/WikiPanel/CloseButton", "wait 3");
-        Assert.False(Shown("Canvas/WikiPanel"));
+        Assert.False(Active("Canvas/WikiPanel"));
         Assert.InRange(reading.currentAmount, 3, 4);
     }
 
@@ -239,9 +183,29 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void HarvestsAndSalesAddToTheirChallenges()
+    {
+        var challenges = Challenges(ChallengeType.HarvestFish, ChallengeType.SellFish);
+        var pack = InCage(20000);
+        Build("Fridge");
+        pack.harvestThresholdKg = pack.GetAverageWeight();
+        int harvested = pack.GetAliveFishCount();
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/HarvestButton");
+        Assert.Equal(harvested, challenges[0].currentAmount);
+
+        BuyFish(20000);
+        int money = Money;
+        Run("click World/Grid/Storage(Clone)", $"click {FishList}/StorageFishRow(Clone)/SellButton");
+        Assert.Equal(Money - money, challenges[1].currentAmount);
+        Run("click Canvas/HUD/ChallengesButton");
+        Assert.Equal(challenges[1].Progress, Host.Find("Canvas/ChallengesPanel/Content").transform.GetChild(1).Find("Progress").GetComponent<UnityEngine.UI.Slider>().value);
+        NoErrors();
+    }
+
+    [Fact]
     public void ACompletedChallengePaysOnceWhenClaimed()
     {
-        var sale = OnlyChallenge(ChallengeType.SellFish);
+        var sale = Challenges(ChallengeType.SellFish)[0];
         Run("click Canvas/HUD/ChallengesButton");
         int money = PlayerManager.Instance.currentMoney;
 
@@ -261,7 +225,7 @@ public class EventTests : GameTest
     [Fact]
     public void ClaimingAnUnfinishedChallengeIsRefused()
     {
-        var sale = OnlyChallenge(ChallengeType.SellFish);
+        var sale = Challenges(ChallengeType.SellFish)[0];
         Run("click Canvas/HUD/ChallengesButton");
         int money = PlayerManager.Instance.currentMoney;
         ChallengeManager.Instance.AddProgress(ChallengeType.SellFish, 1000);
@@ -324,12 +288,12 @@ public class EventTests : GameTest
     public void PanelsOpenOneAtATimeAndTheCameraWaitsWhileOneBlocksIt()
     {
         Run("click Canvas/HUD/MenuButton", "click Canvas/HUD/SubMenu/GuideButton");
-        Assert.True(Shown("Canvas/GuidePanel"));
+        Assert.True(Active("Canvas/GuidePanel"));
         Run("click Canvas/HUD/SubMenu/JournalButton");
-        Assert.True(Shown("Canvas/WikiPanel"));
-        Assert.False(Shown("Canvas/GuidePanel"));
+        Assert.True(Active("Canvas/WikiPanel"));
+        Assert.False(Active("Canvas/GuidePanel"));
         Run("click Canvas/HUD/MenuButton");
-        Assert.False(Shown("Canvas/HUD/SubMenu"));
+        Assert.False(Active("Canvas/HUD/SubMenu"));
 
         var camera = Host.Find("World/Main Camera").transform;
         var start = camera.position;

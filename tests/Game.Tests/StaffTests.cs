@@ -51,16 +51,18 @@ public class StaffTests : FarmTest
         Assert.Equal((22, 30), (packaging.personnelShifts.Single().startHour, packaging.personnelShifts.Single().endHour));
         Assert.Equal(PersonnelState.Assigned, worker.state);
         Assert.Equal(8, packaging.GetCoveredShiftHoursPerDay());
+        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/PackagingUnit(Clone)", $"click {Panel}/Tabs/StaffTab");
+        Assert.Equal("Shift: 22:00 -> 06:00", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Info"));
 
-        Run($"click {Card}/FireButton");
+        Run($"click {Panel}/CloseButton", "click Canvas/HUD/PersonnelButton", $"click {Card}/FireButton");
         var diver = Hire(PersonnelType.Diver);
         Run($"set {Card}/BuildingDropdown 1", $"click {Card}/ApplyButton");
         Assert.Equal(new[] { cage }, diver.assignedBuildings);
         Assert.True(cage.HasRealAssignedPersonnel());
         Assert.Empty(packaging.personnelShifts);
 
-        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/SmallCage(Clone)", "click Canvas/BuildingPanel/General/Tabs/StaffTab");
-        Assert.Equal("Diver 1", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
+        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/SmallCage(Clone)", $"click {Panel}/Tabs/StaffTab");
+        Assert.Equal("Diver 1", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
         NoErrors();
     }
 
@@ -125,7 +127,7 @@ public class StaffTests : FarmTest
         Assert.Equal(95f, idle.mood);
 
         Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/Office(Clone)");
-        Assert.Equal("95%", Text("Canvas/BuildingPanel/General/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
+        Assert.Equal("95%", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
         NoErrors();
     }
 }
