@@ -54,8 +54,8 @@ public static class DiagnosisResolver
             }
         }
 
-        // All fish vaccinated and no nutritional issue: fish are protected
-        if (!needsVaccination && !hasNutritional)
+        // All fish vaccinated and none sick: fish are protected (a vaccine does not cure a disease)
+        if (!needsVaccination && !hasNutritional && selectedDisease == DiseaseType.None)
         {
             result.type = DiagnosisType.AllOk;
             result.severity = DiagnosisSeverity.Mild;

@@ -102,9 +102,7 @@ public class TimelineManager : MonoBehaviour
         GameTimeManager.Instance.SimulateUntil(next.Day, next.Month, next.Year);
 
         // 3) Now trigger the event’s payload
-        next.OnTrigger?.Invoke();
-        // Marking it triggered stops the daily tick from firing it a second time if SimulateUntil
-        // raised OnDayChanged on the event's date.
+        if (!next.IsTriggered) next.OnTrigger?.Invoke();
         next.IsTriggered = true;
 
         // 4) Resume normal timer loop

@@ -109,6 +109,8 @@ public class DiseaseTests : FarmTest
         Assert.Equal((DiagnosisType.AllOk, "No issues detected. Fish are healthy."), (healthy.type, healthy.recommendation));
         var vaccinated = DiagnosisResolver.Generate(cage, new List<DiseaseTracker> { Tracker(DiseaseType.None, vaccinated: true) });
         Assert.Equal((DiagnosisType.AllOk, "Fish are vaccinated and protected against diseases."), (vaccinated.type, vaccinated.recommendation));
+        // A vaccine given to a sick pack does not cure it.
+        Assert.Equal(DiagnosisType.Bacterial, DiagnosisResolver.Generate(cage, new List<DiseaseTracker> { Tracker(DiseaseType.Bacterial, vaccinated: true) }).type);
     }
 
     [Fact]

@@ -263,7 +263,12 @@ public class EventTests : FarmTest
         Assert.Equal(Vector2.zero, ((RectTransform)Host.Find("Canvas/HUD/RightSidePanel").transform).anchoredPosition);
         Assert.NotNull(TimelineManager.Instance.GetNextEvent());
 
+        var log = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(log);
         Run("click Canvas/HUD/RightSidePanel/NextEventButton");
+        System.Console.SetOut(console);
+        Assert.Single(log.ToString().Split('\n'), line => line == "Delayed Event Triggered!");
         Assert.Equal(11, GameTimeManager.Instance.Day);
         Assert.Equal(1, GameTimeManager.Instance.Month);
         Assert.False(GameTimeManager.Instance.isPaused);
@@ -287,6 +292,7 @@ public class EventTests : FarmTest
     [Fact]
     public void PanelsOpenOneAtATimeAndTheCameraWaitsWhileOneBlocksIt()
     {
+        Build("Office");
         Run("click Canvas/HUD/MenuButton", "click Canvas/HUD/SubMenu/GuideButton");
         Assert.True(Active("Canvas/GuidePanel"));
         Run("click Canvas/HUD/SubMenu/JournalButton");
@@ -294,6 +300,9 @@ public class EventTests : FarmTest
         Assert.False(Active("Canvas/GuidePanel"));
         Run("click Canvas/HUD/MenuButton");
         Assert.False(Active("Canvas/HUD/SubMenu"));
+        Run("click World/Grid/Office(Clone)", $"click {Panel}/Tabs/StaffTab");
+        Assert.True(Active($"{Panel}/Staff"));
+        Assert.Equal(Color.yellow, Host.Find($"{Panel}/Tabs/StaffTab/Label").GetComponent<TMPro.TMP_Text>().color);
 
         var camera = Host.Find("World/Main Camera").transform;
         var start = camera.position;
