@@ -5,52 +5,12 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Buildings, power, items and bills in the main scene, driven by typed commands.</summary>
-public class BuildingTests : GameTest
+public class BuildingTests : FarmTest
 {
-    public BuildingTests()
-    {
-        PlayerPrefs.SetString("Backend.ApiBaseUrl", "http://127.0.0.1:9/api");
-        GameSession.Instance.SetLocation("Reno");
-        GameSession.Instance.SetFish("Corvina");
-        SceneManager.LoadScene("MainGame_Scene");
-        Run("wait 0.1");
-    }
-
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    static bool Active(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    /// <summary>Chooses a building in the shop and confirms it; returns the placed building.</summary>
-    static Building Build(string name)
-    {
-        Run("click Canvas/HUD/ShopButton", $"click Canvas/ShopPanel/Buildings/{name}/ChooseButton",
-            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
-        return BuildingManager.Instance.allBuildings.Last();
-    }
-
     /// <summary>Opens a placed building's panel and presses its upgrade button.</summary>
     static void Upgrade(string name)
     {
         Run($"click World/Grid/{name}(Clone)", "click Canvas/BuildingPanel/General/UpgradeButton");
-    }
-
-    static void BuyItems(params string[] kinds)
-    {
-        Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/ItemsTab");
-        foreach (var kind in kinds) Run($"click Canvas/ShopPanel/Items/{kind}");
-        Run("click Canvas/ShopPanel/CloseButton");
-    }
-
-    static void Days(int count)
-    {
-        for (int i = 0; i < count; i++) GameTimeManager.Instance.AdvanceOneDay();
     }
 
     [Fact]

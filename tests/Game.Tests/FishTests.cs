@@ -22,17 +22,6 @@ public abstract class FarmTest : GameTest
         Run("wait 0.1");
     }
 
-    protected static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    protected static bool Active(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
     protected static bool Interactable(string path)
     {
         return Host.Find(path).GetComponent<Button>().interactable;
@@ -112,12 +101,6 @@ public abstract class FarmTest : GameTest
     {
         for (int i = 0; i < count; i++) GameTimeManager.Instance.AdvanceOneDay();
         Run("wait 0.1");
-    }
-
-    protected static List<MarketEntry> MarketEntries()
-    {
-        var field = typeof(MarketManager).GetField("activeMarketEntries", BindingFlags.Instance | BindingFlags.NonPublic);
-        return (List<MarketEntry>)field.GetValue(MarketManager.Instance);
     }
 
     protected static void NoErrors()

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +25,23 @@ public abstract class GameTest : IDisposable
         string output = "";
         foreach (var c in commands) output += Host.Run(c);
         return output;
+    }
+
+    protected static string Text(string path)
+    {
+        return Host.Find(path).GetComponent<TMP_Text>().text;
+    }
+
+    protected static bool Active(string path)
+    {
+        var go = Host.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    protected static List<MarketEntry> MarketEntries()
+    {
+        var field = typeof(MarketManager).GetField("activeMarketEntries", BindingFlags.Instance | BindingFlags.NonPublic);
+        return (List<MarketEntry>)field.GetValue(MarketManager.Instance);
     }
 
     public virtual void Dispose()

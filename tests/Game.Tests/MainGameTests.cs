@@ -29,20 +29,9 @@ public class MainGameTests : GameTest
         Run("wait 0.1");
     }
 
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<TMP_Text>().text;
-    }
-
     static string Coins(int amount)
     {
         return $"{amount:N0} coins";
-    }
-
-    static List<MarketEntry> MarketEntries()
-    {
-        var field = typeof(MarketManager).GetField("activeMarketEntries", BindingFlags.Instance | BindingFlags.NonPublic);
-        return (List<MarketEntry>)field.GetValue(MarketManager.Instance);
     }
 
     static void ReturnToLobby()

@@ -14,24 +14,18 @@ public class TutorialTests : GameTest
         Run("wait 0.1");
     }
 
-    static string Message => Host.Find("Canvas/TutorialOverlay/Message").GetComponent<TMP_Text>().text;
-
-    static bool Shown(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
+    static string Message => Text("Canvas/TutorialOverlay/Message");
 
     [Fact]
     public void TheTutorialRunWalksFromTheWelcomeToTheLobby()
     {
         Assert.StartsWith("Welcome", Message);
-        Assert.True(Shown("Canvas/TutorialOverlay/Robot"));
-        Assert.False(Shown("Canvas/TutorialOverlay/LobbyButton"));
+        Assert.True(Active("Canvas/TutorialOverlay/Robot"));
+        Assert.False(Active("Canvas/TutorialOverlay/LobbyButton"));
 
         Run("click Canvas/TutorialOverlay/NextButton");
         Assert.StartsWith("Open the shop", Message);
-        Assert.False(Shown("Canvas/TutorialOverlay/Robot"));
+        Assert.False(Active("Canvas/TutorialOverlay/Robot"));
         Assert.Same(Host.Find("Canvas/HUD/ShopButton").transform, Host.Find("Canvas/TutorialOverlay/Hole").GetComponent<HoleOverlayMaterialController>().holeTarget);
 
         Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/SmallCage/ChooseButton",
@@ -39,7 +33,7 @@ public class TutorialTests : GameTest
         Assert.StartsWith("Build a cage", Message);
         Run("click World/Grid/SmallCage(Clone)", "wait 0.1");
         Assert.StartsWith("Well done", Message);
-        Assert.False(Shown("Canvas/TutorialOverlay/NextButton"));
+        Assert.False(Active("Canvas/TutorialOverlay/NextButton"));
 
         Run("click Canvas/TutorialOverlay/LobbyButton");
         Assert.Equal("Lobby_Scene", SceneManager.GetActiveScene().name);
@@ -61,20 +55,20 @@ public class TutorialTests : GameTest
     public void TheGuidedStagesPlayTheirSlidesAndTheLastSlideGoesToTheLobby()
     {
         Run("click Canvas/TutorialOverlay/Hotspots/HarvestHotspot");
-        Assert.True(Shown("Canvas/TutorialStages/Stage18"));
-        Assert.True(Shown("Canvas/Slides/Panel/Intro1"));
+        Assert.True(Active("Canvas/TutorialStages/Stage18"));
+        Assert.True(Active("Canvas/Slides/Panel/Intro1"));
         Assert.Equal("Next", Host.Find("Canvas/Slides/Panel/ActionButton/Label").GetComponent<TMP_Text>().text);
         Assert.True(GameTimeManager.Instance.isPaused);
 
         Run("click Canvas/Slides/Panel/ActionButton");
-        Assert.True(Shown("Canvas/Slides/Panel/Intro2"));
+        Assert.True(Active("Canvas/Slides/Panel/Intro2"));
         Assert.Equal("Continue", Host.Find("Canvas/Slides/Panel/ActionButton/Label").GetComponent<TMP_Text>().text);
         Run("click Canvas/Slides/Panel/ActionButton");
-        Assert.False(Shown("Canvas/Slides/Panel"));
+        Assert.False(Active("Canvas/Slides/Panel"));
 
         Run("click Canvas/TutorialOverlay/Hotspots/FinalHotspot");
         Assert.False(GameTimeManager.Instance.isPaused);
-        Assert.True(Shown("Canvas/Slides/Panel/FollowUp1"));
+        Assert.True(Active("Canvas/Slides/Panel/FollowUp1"));
         Run("click Canvas/Slides/Panel/ActionButton");
         Assert.Equal("Back to Lobby", Host.Find("Canvas/Slides/Panel/ActionButton/Label").GetComponent<TMP_Text>().text);
         Run("click Canvas/Slides/Panel/ActionButton");
