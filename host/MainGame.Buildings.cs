@@ -138,17 +138,17 @@ public static partial class Scenes
         Ui.Child<Image>(image, "Icon");
 
         var row = Engine.CreatePrefab("ItemRow").AddComponent<ItemUIEntry>();
-        row.itemNameText = Tmp(row.transform, "Name");
+        row.itemNameText = Ui.Text(row.transform, "Name");
         row.iconImage = Ui.Child<Image>(row.transform, "Icon");
         row.unassignButton = Ui.Button(row.transform, "UnassignButton");
         row.netHealthSlider = FilledSlider(row.transform, "NetHealth");
-        row.netHealthText = Tmp(row.transform, "NetHealthText");
+        row.netHealthText = Ui.Text(row.transform, "NetHealthText");
         row.repairNetButton = Ui.Button(row.transform, "RepairNetButton");
         itemRowPrefab = row.gameObject;
 
         var storageRow = Engine.CreatePrefab("StorageItemRow").AddComponent<StorageItemUIEntry>();
-        storageRow.itemNameText = Tmp(storageRow.transform, "Name");
-        storageRow.itemDescriptionText = Tmp(storageRow.transform, "Description");
+        storageRow.itemNameText = Ui.Text(storageRow.transform, "Name");
+        storageRow.itemDescriptionText = Ui.Text(storageRow.transform, "Description");
         storageRow.itemIcon = Ui.Child<Image>(storageRow.transform, "Icon");
         storageRow.assignButton = Ui.Button(storageRow.transform, "AssignButton");
         storageRow.removeButton = Ui.Button(storageRow.transform, "RemoveButton");
@@ -169,9 +169,9 @@ public static partial class Scenes
         buildingCardPrefab = card.gameObject;
 
         var bill = Engine.CreatePrefab("BillRow").AddComponent<BillUI>();
-        bill.labelText = Tmp(bill.transform, "Label");
-        bill.amountText = Tmp(bill.transform, "Amount");
-        bill.timeLeftLabel = Tmp(bill.transform, "TimeLeft");
+        bill.labelText = Ui.Text(bill.transform, "Label");
+        bill.amountText = Ui.Text(bill.transform, "Amount");
+        bill.timeLeftLabel = Ui.Text(bill.transform, "TimeLeft");
         bill.timeBar = FilledSlider(bill.transform, "TimeBar");
         bill.payButton = Ui.Button(bill.transform, "PayButton");
         bill.billIcon = Ui.Child<Image>(bill.transform, "Icon");
@@ -179,7 +179,7 @@ public static partial class Scenes
 
         var generatorRow = Engine.CreatePrefab("GeneratorRow").AddComponent<GeneratorBuildingEntry>();
         generatorRow.buildingIcon = Ui.Child<Image>(generatorRow.transform, "Icon");
-        generatorRow.buildingNameText = Tmp(generatorRow.transform, "Name");
+        generatorRow.buildingNameText = Ui.Text(generatorRow.transform, "Name");
         generatorRow.assignButton = Ui.Button(generatorRow.transform, "AssignButton");
         generatorRow.removeButton = Ui.Button(generatorRow.transform, "RemoveButton");
         generatorRowPrefab = generatorRow.gameObject;
@@ -318,19 +318,19 @@ public static partial class Scenes
         p.generalPanel = Ui.Obj("General", p.transform);
         p.generalPanel.SetActive(false);
         var g = p.generalPanel.transform;
-        p.buildingNameText = Tmp(g, "Name");
-        p.buildingInfoText = Tmp(g, "Info");
+        p.buildingNameText = Ui.Text(g, "Name");
+        p.buildingInfoText = Ui.Text(g, "Info");
         p.buildingImage = Ui.Child<Image>(g, "Image");
         p.upgradeButton = Ui.Button(g, "UpgradeButton", p.OnUpgradeButtonPressed);
-        p.upgradeCostText = Tmp(g, "UpgradeCost");
-        p.buildingHealthText = Tmp(g, "Health");
+        p.upgradeCostText = Ui.Text(g, "UpgradeCost");
+        p.buildingHealthText = Ui.Text(g, "Health");
         p.buildingHealthSlider = FilledSlider(g, "HealthSlider");
         p.fixBuildingButton = Ui.Button(g, "FixButton");
         p.repairFishnetButton = Ui.Button(g, "RepairFishnetButton");
-        p.repairFishnetButtonLabel = Tmp(p.repairFishnetButton.transform, "Label");
+        p.repairFishnetButtonLabel = Ui.Text(p.repairFishnetButton.transform, "Label");
         p.fishnetHealthPanelRoot = Ui.Obj("FishnetHealth", g);
         p.fishnetHealthSlider = FilledSlider(p.fishnetHealthPanelRoot.transform, "Slider");
-        p.fishnetHealthText = Tmp(p.fishnetHealthPanelRoot.transform, "Text");
+        p.fishnetHealthText = Ui.Text(p.fishnetHealthPanelRoot.transform, "Text");
         Ui.Button(g, "CloseButton", p.CloseBuilding);
 
         var menu = Ui.Child<TapMenuManager>(g, "Tabs");
@@ -384,11 +384,6 @@ public static partial class Scenes
         p.labDiagnosisPanel = panels[4].gameObject;
         Ui.Set(p, "diagnosisContentParent", Ui.Obj("Content", panels[4]).transform);
         p.labReportsPanel = panels[5].gameObject;
-    }
-
-    static TextMeshProUGUI Tmp(Transform parent, string name)
-    {
-        return Ui.Child<TextMeshProUGUI>(parent, name);
     }
 
     static Slider FilledSlider(Transform parent, string name)

@@ -64,15 +64,15 @@ public static partial class Scenes
         var card = Engine.CreatePrefab("FishCard").AddComponent<FishUIEntry>();
         var c = card.transform;
         card.fishImage = Ui.Child<Image>(c, "Image");
-        card.fishNameText = Tmp(c, "Name");
-        card.fishCountText = Tmp(c, "Count");
-        card.fishStatsText = Tmp(c, "Stats");
+        card.fishNameText = Ui.Text(c, "Name");
+        card.fishCountText = Ui.Text(c, "Count");
+        card.fishStatsText = Ui.Text(c, "Stats");
         card.statusSlider = Ui.Child<Slider>(c, "Status");
         card.stressSlider = Ui.Child<Slider>(c, "Stress");
         card.hungerSlider = Ui.Child<Slider>(c, "Hunger");
-        card.statusText = Tmp(c, "StatusText");
-        card.stressText = Tmp(c, "StressText");
-        card.hungerText = Tmp(c, "HungerText");
+        card.statusText = Ui.Text(c, "StatusText");
+        card.stressText = Ui.Text(c, "StressText");
+        card.hungerText = Ui.Text(c, "HungerText");
         card.harvestButton = Ui.Button(c, "HarvestButton");
         card.removeButton = Ui.Button(c, "RemoveButton");
         fishCardPrefab = card.gameObject;
@@ -80,12 +80,12 @@ public static partial class Scenes
         var storage = Engine.CreatePrefab("StorageFishRow").AddComponent<StorageFishUIEntry>();
         var s = storage.transform;
         storage.fishImage = Ui.Child<Image>(s, "Image");
-        storage.fishNameText = Tmp(s, "Name");
-        storage.fishQuantityText = Tmp(s, "Quantity");
-        storage.daysStoredText = Tmp(s, "DaysStored");
-        storage.infoText = Tmp(s, "Info");
+        storage.fishNameText = Ui.Text(s, "Name");
+        storage.fishQuantityText = Ui.Text(s, "Quantity");
+        storage.daysStoredText = Ui.Text(s, "DaysStored");
+        storage.infoText = Ui.Text(s, "Info");
         storage.spoilageSlider = Ui.Child<Slider>(s, "Spoilage");
-        storage.spoilagePercentText = Tmp(s, "SpoilageText");
+        storage.spoilagePercentText = Ui.Text(s, "SpoilageText");
         Ui.Button(s, "FridgeButton", storage.MoveToFridge);
         storage.sellButton = Ui.Button(s, "SellButton", storage.SellThisFish).gameObject;
         storage.wasteButton = Ui.Button(s, "WasteButton", storage.WasteThisFish).gameObject;
@@ -94,10 +94,10 @@ public static partial class Scenes
         var fridge = Engine.CreatePrefab("FridgeFishRow").AddComponent<FridgeFishUIEntry>();
         var f = fridge.transform;
         fridge.fishImage = Ui.Child<Image>(f, "Image");
-        fridge.fishNameText = Tmp(f, "Name");
-        fridge.fishQuantityText = Tmp(f, "Quantity");
-        fridge.spoilagePercentText = Tmp(f, "SpoilageText");
-        fridge.description = Tmp(f, "Description");
+        fridge.fishNameText = Ui.Text(f, "Name");
+        fridge.fishQuantityText = Ui.Text(f, "Quantity");
+        fridge.spoilagePercentText = Ui.Text(f, "SpoilageText");
+        fridge.description = Ui.Text(f, "Description");
         fridge.spoilageSlider = Ui.Child<Slider>(f, "Spoilage");
         fridge.packageButton = Ui.Button(f, "PackageButton", fridge.MoveToPackaging).gameObject;
         fridge.sellButton = Ui.Button(f, "SellButton", fridge.SellFish).gameObject;
@@ -106,9 +106,9 @@ public static partial class Scenes
         var packaging = Engine.CreatePrefab("PackagingFishRow").AddComponent<PackagingFishUIEntry>();
         var p = packaging.transform;
         packaging.fishImage = Ui.Child<Image>(p, "Image");
-        packaging.fishNameText = Tmp(p, "Name");
-        packaging.Description = Tmp(p, "Description");
-        packaging.packagingProgressText = Tmp(p, "Progress");
+        packaging.fishNameText = Ui.Text(p, "Name");
+        packaging.Description = Ui.Text(p, "Description");
+        packaging.packagingProgressText = Ui.Text(p, "Progress");
         packaging.packagingProgressSlider = Ui.Child<Slider>(p, "ProgressSlider");
         packaging.moveToFridgeButton = Ui.Button(p, "MoveToFridgeButton");
         packaging.wholeButton = Ui.Button(p, "WholeButton");
@@ -119,11 +119,11 @@ public static partial class Scenes
 
         var feed = Engine.CreatePrefab("FeedCard").AddComponent<FeedUIEntry>();
         var e = feed.transform;
-        feed.feedNameText = Tmp(e, "Name");
-        feed.feedInfoText = Tmp(e, "Info");
-        feed.totalAmountText = Tmp(e, "Total");
-        feed.dailyAmountText = Tmp(e, "Daily");
-        feed.optimalRangeText = Tmp(e, "Optimal");
+        feed.feedNameText = Ui.Text(e, "Name");
+        feed.feedInfoText = Ui.Text(e, "Info");
+        feed.totalAmountText = Ui.Text(e, "Total");
+        feed.dailyAmountText = Ui.Text(e, "Daily");
+        feed.optimalRangeText = Ui.Text(e, "Optimal");
         feed.remainingQuantitySlider = Ui.Child<Slider>(e, "Remaining");
         feed.dailyAmountSlider = Ui.Child<Slider>(e, "DailyAmount");
         feed.optimalPinImage = Ui.Child<Image>(feed.dailyAmountSlider.transform, "OptimalPin");
@@ -148,8 +148,8 @@ public static partial class Scenes
         var prefab = Engine.CreatePrefab(prefabName);
         Ui.Add<Button>(prefab);
         var image = Ui.Child<Image>(prefab.transform, "Image").transform;
-        Tmp(image, nameText);
-        Tmp(image, countText);
+        Ui.Text(image, nameText);
+        Ui.Text(image, countText);
         return prefab;
     }
 
@@ -197,15 +197,15 @@ public static partial class Scenes
         var feed = Ui.Obj("Feed", shop);
         var feedShop = Ui.Add<FeedShopGlobalController>(feed);
         feedShop.amountSlider = Ui.Child<Slider>(feed.transform, "Amount");
-        feedShop.amountText = Tmp(feed.transform, "AmountText");
+        feedShop.amountText = Ui.Text(feed.transform, "AmountText");
         foreach (var prefab in feedPrefabs)
         {
             var card = Ui.Child<FeedShopCardUI>(feed.transform, prefab.name);
             card.feedPrefabWithData = prefab;
-            card.nameText = Tmp(card.transform, "Name");
-            card.descText = Tmp(card.transform, "Description");
-            card.unitPriceText = Tmp(card.transform, "UnitPrice");
-            card.totalPriceText = Tmp(card.transform, "TotalPrice");
+            card.nameText = Ui.Text(card.transform, "Name");
+            card.descText = Ui.Text(card.transform, "Description");
+            card.unitPriceText = Ui.Text(card.transform, "UnitPrice");
+            card.totalPriceText = Ui.Text(card.transform, "TotalPrice");
             card.buyButton = Ui.Button(card.transform, "BuyButton");
         }
 
@@ -240,7 +240,7 @@ public static partial class Scenes
         p.rasNavPanel = Ui.Obj("RASNav", p.generalPanel.transform);
         p.rasPrevButton = Ui.Button(p.rasNavPanel.transform, "PrevButton");
         p.rasNextButton = Ui.Button(p.rasNavPanel.transform, "NextButton");
-        p.rasIndexText = Tmp(p.rasNavPanel.transform, "Index");
+        p.rasIndexText = Ui.Text(p.rasNavPanel.transform, "Index");
     }
 
     /// <summary>The market panel lists the lots and the chosen lot's buyers, and the pending payments below them.</summary>

@@ -25,7 +25,7 @@ public static class Ui
         return Obj(name, parent).AddComponent<T>();
     }
 
-    public static TMP_Text Text(Transform parent, string name, string text = "")
+    public static TextMeshProUGUI Text(Transform parent, string name, string text = "")
     {
         var t = Child<TextMeshProUGUI>(parent, name);
         t.text = text;
