@@ -411,4 +411,31 @@ public class FishTests : FarmTest
         Assert.Null(Host.Find(FishList + "/StorageFishRow(Clone)"));
         NoErrors();
     }
+
+    [Fact]
+    public void ContinueBringsBackFishPacksInTheirPlaces()
+    {
+        InCage(20000);
+        Build("Fridge");
+        BuyFish(20000);
+        Run("click World/Grid/Storage(Clone)", $"click {FishList}/StorageFishRow(Clone)/FridgeButton");
+        BuyFish(20000);
+        Days(2);
+        var daysInCage = typeof(FishPackSimulator).GetField("daysInCage", BindingFlags.Instance | BindingFlags.NonPublic);
+        string Packs() => string.Join("; ", FishPackManager.Instance.allFishPacks.Select(p => $"{p.fishName} {p.GetAliveFishCount()} " +
+            $"{p.GetTotalBiomassKg()} kg {p.GetAverageWeight()} kg {p.GetDaysInStorage()} {daysInCage.GetValue(p)} days {p.fishState} {p.inRAS}"));
+        string saved = Packs();
+
+        Run("click Canvas/HUD/SettingsButton", "click Canvas/SettingsPanel/ReturnToLobbyButton",
+            "click Canvas/SaveButtons/Continue", "wait 1");
+
+        Assert.Equal(saved, Packs());
+        var packs = FishPackManager.Instance.allFishPacks;
+        Building Named(string name) => BuildingManager.Instance.allBuildings.Single(b => b.buildingName == name);
+        Assert.Same(Named("Small Cage"), packs[0].currentBuilding);
+        Assert.Same(packs[0], Named("Small Cage").assignedFish);
+        Assert.Same(packs[1], Named("Fridge").storedFish.Single());
+        Assert.Same(packs[2], Named("Storage").storedFish.Single());
+        NoErrors();
+    }
 }
