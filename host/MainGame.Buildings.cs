@@ -99,6 +99,7 @@ public static partial class Scenes
         if (buildables != null && buildables[0] != null) return;
 
         var indicator = Engine.CreatePrefab("RepairIndicator");
+        indicator.AddComponent<FaceCamera>();
         buildables = new List<BuildableGridObjectTypeSO>();
         foreach (var s in ShopBuildings)
         {
@@ -113,6 +114,18 @@ public static partial class Scenes
             prefab.AddComponent<FocusOnClick>();
             if (s.category == BuildingCategory.Other) prefab.AddComponent<GeneratorHub>();
             prefab.AddComponent<Button>().onClick.AddListener(building.Tap);
+            if (s.category == BuildingCategory.Laboratory) prefab.AddComponent<LabController>();
+            if (s.category == BuildingCategory.Cage)
+            {
+                // The icon that CageDiseaseIndicator shows while the cage's fish are sick.
+                var icon = Ui.Obj("DiseaseIcon", prefab.transform);
+                Ui.Text(icon.transform, "Label", "Sick fish");
+                icon.AddComponent<BillboardToCamera>();
+                Ui.Set(prefab.AddComponent<CageDiseaseIndicator>(), "iconRoot", icon);
+            }
+            building.level1Object = Ui.Obj("Level1", prefab.transform);
+            building.level2Object = LevelModel(prefab.transform, "Level2");
+            building.level3Object = LevelModel(prefab.transform, "Level3");
 
             var buildable = ScriptableObject.CreateInstance<BuildableGridObjectTypeSO>();
             buildable.objectName = s.key;
@@ -384,6 +397,15 @@ public static partial class Scenes
         p.labDiagnosisPanel = panels[4].gameObject;
         Ui.Set(p, "diagnosisContentParent", Ui.Obj("Content", panels[4]).transform);
         p.labReportsPanel = panels[5].gameObject;
+    }
+
+    /// <summary>A level's model, hidden until the building reaches it, growing in when shown.</summary>
+    static GameObject LevelModel(Transform building, string name)
+    {
+        var model = Ui.Obj(name, building);
+        model.AddComponent<UpgradeAnimation>();
+        model.SetActive(false);
+        return model;
     }
 
     static Slider FilledSlider(Transform parent, string name)

@@ -315,8 +315,7 @@ public static partial class Scenes
         }
 
         /// <summary>
-        /// The effects on the objects they animate; on the building prefabs (made once) the repair mark faces
-        /// the camera, the disease icon turns with it, and the models of levels 2 and 3 grow when shown.
+        /// The effects on the scene's objects they animate (the building prefabs carry theirs).
         /// </summary>
         public static void BuildEffects()
         {
@@ -325,26 +324,6 @@ public static partial class Scenes
             Ui.Add<UIRedPulse>(mainUi.billsAlertDot);
             Ui.Add<ScaleInY>(mainCanvas.Find("EventPopup/Panel").gameObject);
             Ui.Add<LightsScale>(mainWorld.Find("FarmLights/LightsRig").gameObject);
-
-            foreach (var buildable in buildables)
-            {
-                var building = buildable.prefab.GetComponent<Building>();
-                Ui.Add<FaceCamera>(building.GetComponent<BuildingRepairIndicator>().indicatorPrefab);
-                var sick = building.transform.Find("DiseaseIcon");
-                if (sick != null) Ui.Add<BillboardToCamera>(sick.gameObject);
-                if (building.level1Object != null) continue;
-                building.level1Object = Ui.Obj("Level1", building.transform);
-                building.level2Object = LevelModel(building, "Level2");
-                building.level3Object = LevelModel(building, "Level3");
-            }
-        }
-
-        static GameObject LevelModel(Building building, string name)
-        {
-            var model = Ui.Obj(name, building.transform);
-            Ui.Add<UpgradeAnimation>(model);
-            model.SetActive(false);
-            return model;
         }
     }
 }

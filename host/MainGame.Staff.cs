@@ -25,7 +25,6 @@ public static partial class Scenes
         BuildBuildingStaffViews();
         BuildLabViews();
         BuildTreatmentShop();
-        FitBuildingPrefabs();
     }
 
     static GameObject[] PersonnelPrefabs()
@@ -260,26 +259,5 @@ public static partial class Scenes
         Ui.Set(shop, "priceText", Ui.Text(b, "PriceText"));
         Ui.Set(shop, "confirmButton", Ui.Button(b, "ConfirmButton"));
         Ui.Set(shop, "cancelButton", Ui.Button(b, "CancelButton"));
-    }
-
-    /// <summary>
-    /// The buildings area's prefabs, kept across scene loads, get this area's parts once: a lab runs its
-    /// diagnoses (LabController) and a cage carries the icon that CageDiseaseIndicator shows while its fish
-    /// are sick.
-    /// </summary>
-    static void FitBuildingPrefabs()
-    {
-        foreach (var buildable in buildables)
-        {
-            var building = buildable.prefab.GetComponent<Building>();
-            if (building.buildingType == BuildingCategory.Laboratory && building.GetComponent<LabController>() == null)
-                building.gameObject.AddComponent<LabController>();
-            if (building.buildingType == BuildingCategory.Cage && building.GetComponent<CageDiseaseIndicator>() == null)
-            {
-                var icon = Ui.Obj("DiseaseIcon", building.transform);
-                Ui.Text(icon.transform, "Label", "Sick fish");
-                Ui.Set(building.gameObject.AddComponent<CageDiseaseIndicator>(), "iconRoot", icon);
-            }
-        }
     }
 }
