@@ -1273,7 +1273,7 @@ public void OnCheckCageWaterTemperaturePressed()
             fishInfoPanel.SetActive(true);
             assignedItemPanel.SetActive(true);
 
-            foreach (var fish in building.storedFish)
+            foreach (var fish in new List<FishPackSimulator>(building.storedFish))
             {
                 GameObject obj = Instantiate(storageFishInfoPrefab, fishInfoContainer);
                 var entry = obj.GetComponent<StorageFishUIEntry>();

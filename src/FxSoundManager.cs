@@ -65,6 +65,7 @@ public class FxSoundManager : MonoBehaviour
     public void SetSfxVolume(float value)
     {
         sfxVolume = Mathf.Clamp01(value);
+        PlayerPrefs.SetFloat("SfxVolume", sfxVolume);
         ApplyVolume();
     }
 

@@ -183,8 +183,7 @@ public class GameUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only shop, wiki, market, guide and settings are closed here; the personnel, bills and
-    /// challenges panels stay as they are.
+    /// Every panel is closed here, so the Open call that follows leaves only its own.
     /// </summary>
     public void CloseAllPanels()
     {
@@ -194,6 +193,9 @@ public class GameUIManager : MonoBehaviour
         CloseMarketUI();
         CloseGuideUI();
         CloseSettingsUI();
+        ClosePersonelUI();
+        CloseBillslUI();
+        CloseChallengeslUI();
     }
 
     // ??????????????? BILLS ALERT HELPER ????????????????????????????????????

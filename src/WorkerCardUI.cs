@@ -303,7 +303,7 @@ public class WorkerCardUI : MonoBehaviour
     {
         // Must agree with Building.SupportsShifts, which the apply path also uses for the same
         // buildings.
-        return b.buildingType == BuildingCategory.PrivateDock ||
+        return b.buildingType == BuildingCategory.Cage ||
                b.buildingType == BuildingCategory.RAS ||
                b.buildingType == BuildingCategory.PackagingUnit;
     }

@@ -238,7 +238,7 @@ public class FishTests : FarmTest
     {
         var pack = InCage(20000);
         var cage = pack.currentBuilding;
-        Staff(PersonnelType.Diver, 1);
+        Staff(PersonnelType.Diver, 1, 2, 7);
         Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/FeedTab", "set Canvas/ShopPanel/Feed/Amount 1000",
             "click Canvas/ShopPanel/Feed/InsectBoost/BuyButton", "click Canvas/ShopPanel/CloseButton");
         var feed = FeedManager.Instance.allFeed.Single();
@@ -409,6 +409,21 @@ public class FishTests : FarmTest
         Assert.Empty(storage.storedFish);
         Assert.Empty(FishPackManager.Instance.allFishPacks);
         Assert.Null(Host.Find(FishList + "/StorageFishRow(Clone)"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void AStorageOpenedAfterItsPackSpoiledWastesItAndListsTheOthers()
+    {
+        var storage = Build("Storage");
+        var spoiled = BuyFish(20000);
+        Days(21);
+        var fresh = BuyFish(40000);
+
+        Run("click World/Grid/Storage(Clone)", "wait 0.1");
+        Assert.True(spoiled == null);
+        Assert.Same(fresh, storage.storedFish.Single());
+        Assert.Equal("x40,000", Text(FishList + "/StorageFishRow(Clone)/Quantity"));
         NoErrors();
     }
 

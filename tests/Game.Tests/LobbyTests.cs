@@ -143,6 +143,9 @@ public class LobbyTests : GameTest
         Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume"));
         Assert.Equal(0.2f, PlayerPrefs.GetFloat("AmbientVolume"));
         Assert.Equal(0, PlayerPrefs.GetInt("PromptsEnabled"));
+
+        ReloadLobby();
+        Assert.Equal(0.4f, FxSoundManager.Instance.GetComponent<AudioSource>().volume, 4);
     }
 
     [Fact]

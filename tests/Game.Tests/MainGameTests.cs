@@ -249,4 +249,16 @@ public class MainGameTests : GameTest
         Assert.True(Host.Find("Canvas/WinPopup").activeSelf);
         Assert.Contains($"{500000:N0} kg", Text("Canvas/WinPopup/Message"));
     }
+
+    [Fact]
+    public void EachPanelOpensAloneAndTheBlockerHoldsUntilItCloses()
+    {
+        StartGame("Reno", "Corvina");
+        Run("click Canvas/HUD/PersonnelButton", "click Canvas/HUD/ChallengesButton");
+        Assert.False(Active("Canvas/PersonnelPanel"));
+        Run("click Canvas/HUD/BillsButton");
+        Assert.Equal((false, true), (Active("Canvas/ChallengesPanel"), UIBlockerManager.Instance.IsBlocked));
+        Run("click Canvas/BillsPanel/CloseButton");
+        Assert.False(UIBlockerManager.Instance.IsBlocked);
+    }
 }

@@ -56,13 +56,20 @@ public class StaffTests : FarmTest
 
         Run($"click {Panel}/CloseButton", "click Canvas/HUD/PersonnelButton", $"click {Card}/FireButton");
         var diver = Hire(PersonnelType.Diver);
-        Run($"set {Card}/BuildingDropdown 1", $"click {Card}/ApplyButton");
+        Run($"set {Card}/BuildingDropdown 1", $"set {Card}/ShiftPanel/ShiftDuration 3", $"set {Card}/ShiftPanel/ShiftStart 7",
+            $"click {Card}/ApplyButton");
         Assert.Equal(new[] { cage }, diver.assignedBuildings);
         Assert.True(cage.HasRealAssignedPersonnel());
         Assert.Empty(packaging.personnelShifts);
 
         Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/SmallCage(Clone)", $"click {Panel}/Tabs/StaffTab");
         Assert.Equal("Diver 1", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
+        Assert.Equal("Shift: 06:00 -> 16:00", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Info"));
+
+        // Ten hours a day: two over eight cost 4 energy and 10 mood beyond the base drop.
+        GameTimeManager.Instance.AdvanceOneDay();
+        Assert.Equal(100f - 100f / 7f - 4f, diver.energy, 3);
+        Assert.Equal(90f, diver.mood);
         NoErrors();
     }
 
