@@ -133,7 +133,10 @@ public static class Host
         return "";
     }
 
-    /// <summary>One finger (X1 Y1 X2 Y2) or two (a second X1 Y1 X2 Y2) from start to end: down, moved, up, a frame each.</summary>
+    /// <summary>
+    /// One finger (X1 Y1 X2 Y2) or two (a second X1 Y1 X2 Y2) from start to end: down, moved, up, a frame each,
+    /// then a frame with no finger down.
+    /// </summary>
     static string Drag(string arg)
     {
         var v = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
@@ -151,6 +154,7 @@ public static class Host
             Engine.Step(FrameStep);
         }
         Engine.SetTouches();
+        Engine.Step(FrameStep);
         return "";
     }
 

@@ -336,4 +336,11 @@ public class BuildingTests : FarmTest
         Run("click Canvas/HUD/ResetCameraButton", "wait 0.1");
         Assert.Equal(new Vector3(0f, 30f, 0f), camera.transform.position);
     }
+
+    [Fact]
+    public void TwoPinchesInARowEachZoomByTheirOwnDistance()
+    {
+        Run("drag 400 500 300 500 600 500 700 500", "drag 400 500 300 500 600 500 700 500");
+        Assert.Equal(20f, Host.Find("World/Main Camera").GetComponent<Camera>().fieldOfView, 3);
+    }
 }
