@@ -320,10 +320,10 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The building panel: its general part (name, info, upgrade, health and fix, fishnet repair, close) and six
-    /// tabs whose panels are the fish, staff, feed, items, diagnosis and reports views (each tab's Button1..6 is
-    /// its Focus mark, which opening a building turns off). The items view is filled here; the fish, feed, staff
-    /// and lab areas give the rest their content.
+    /// The building panel: its general part (name, info, upgrade, health and fix, fishnet repair, temperature checks,
+    /// close) and six tabs whose panels are the fish, staff, feed, items, diagnosis and reports views (each tab's
+    /// Button1..6 is its Focus mark, which opening a building turns off). The items view is filled here; the fish,
+    /// feed, staff and lab areas give the rest their content.
     /// </summary>
     static void BuildBuildingPanel()
     {
@@ -341,6 +341,10 @@ public static partial class Scenes
         p.fixBuildingButton = Ui.Button(g, "FixButton");
         p.repairFishnetButton = Ui.Button(g, "RepairFishnetButton");
         p.repairFishnetButtonLabel = Ui.Text(p.repairFishnetButton.transform, "Label");
+        p.checkTemperatureButton = Ui.Button(g, "CheckTemperatureButton");
+        p.checkTemperatureButtonLabel = Ui.Text(p.checkTemperatureButton.transform, "Label");
+        p.checkCageWaterTemperatureButton = Ui.Button(g, "CheckWaterTemperatureButton");
+        p.checkCageWaterTemperatureButtonLabel = Ui.Text(p.checkCageWaterTemperatureButton.transform, "Label");
         p.fishnetHealthPanelRoot = Ui.Obj("FishnetHealth", g);
         p.fishnetHealthSlider = FilledSlider(p.fishnetHealthPanelRoot.transform, "Slider");
         p.fishnetHealthText = Ui.Text(p.fishnetHealthPanelRoot.transform, "Text");

@@ -338,6 +338,37 @@ public class BuildingTests : FarmTest
     }
 
     [Fact]
+    public void AStaffedOfficeReadsTheFarmTemperatureUnlessAnOutageTakesItsSensors()
+    {
+        Build("Office");
+        Staff(PersonnelType.Admin, 1);
+        Days(3);
+        Run("click World/Grid/Office(Clone)", $"click {Panel}/CheckTemperatureButton");
+        // Prompts keep printable ASCII only, so the degree sign shows on the HUD alone.
+        string reading = $"{GameTimeManager.Instance.CurrentTemperature:F1}";
+        Assert.Contains($"Farm temperature: {reading}C", Prompts());
+        Assert.Equal($"{reading}°C", Text("Canvas/HUD/Temperature"));
+
+        Run("click Trigger Power Shortage (1 day)", $"click {Panel}/CheckTemperatureButton");
+        Assert.Contains("Power outage: office sensors are offline today.", Prompts());
+    }
+
+    [Fact]
+    public void ACageReadsItsWaterTemperatureOnlyWithAThermometer()
+    {
+        Build("Storage");
+        Build("SmallCage");
+        BuyItems("Thermometer");
+        Run("click World/Grid/SmallCage(Clone)");
+        Assert.Equal("Install Thermometer", Text($"{Panel}/CheckWaterTemperatureButton/Label"));
+        Assert.StartsWith("not clickable", Run($"click {Panel}/CheckWaterTemperatureButton"));
+
+        Install("SmallCage", 1);
+        Run($"click {Panel}/CheckWaterTemperatureButton");
+        Assert.Contains(Prompts(), p => p.StartsWith("Water temperature reading: "));
+    }
+
+    [Fact]
     public void TwoPinchesInARowEachZoomByTheirOwnDistance()
     {
         Run("drag 400 500 300 500 600 500 700 500", "drag 400 500 300 500 600 500 700 500");
