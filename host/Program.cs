@@ -1,9 +1,11 @@
 // The start: plays the engine's part for the built game (Assembly-CSharp) and reads typed commands
 // in place of touches and a screen.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -76,15 +78,23 @@ public static class Host
     /// <summary>The object at a path of names from a scene root, or null.</summary>
     public static GameObject Find(string path)
     {
-        var names = path.Split('/', 2);
-        foreach (var root in Engine.RootObjects())
+        var steps = path.Split('/');
+        foreach (var root in Pick(Engine.RootObjects().Where(r => r != null).Select(r => r.transform), steps[0]))
         {
-            if (root == null || root.name != names[0]) continue;
-            if (names.Length == 1) return root;
-            var t = root.transform.Find(names[1]);
+            var t = root;
+            for (int i = 1; i < steps.Length && t != null; i++) t = Pick(t.Cast<Transform>(), steps[i]).FirstOrDefault();
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>The objects of a step's name, or for "Name[N]" the Nth active one of that name (counting from 1).</summary>
+    static IEnumerable<Transform> Pick(IEnumerable<Transform> objects, string step)
+    {
+        var m = Regex.Match(step, @"^(.*)\[(\d+)\]$");
+        if (!m.Success) return objects.Where(t => t.name == step);
+        int n = int.Parse(m.Groups[2].Value);
+        return objects.Where(t => t.name == m.Groups[1].Value && t.gameObject.activeInHierarchy).Skip(n - 1).Take(1);
     }
 
     static string Click(string path)

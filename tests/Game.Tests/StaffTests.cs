@@ -130,4 +130,21 @@ public class StaffTests : FarmTest
         Assert.Equal("95%", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
         NoErrors();
     }
+
+    [Fact]
+    public void TheSecondWorkersCardSendsThatWorkerAndLeavesTheFirstAsItWas()
+    {
+        Build("Fridge");
+        var packaging = Build("PackagingUnit");
+        var first = Hire(PersonnelType.SimpleWorker);
+        var second = Hire(PersonnelType.SimpleWorker);
+        Run($"set {Card}[2]/BuildingDropdown 1", $"set {Card}[2]/ShiftPanel/ShiftDuration 2", $"set {Card}[2]/ShiftPanel/ShiftStart 23",
+            $"click {Card}[2]/ApplyButton");
+        Assert.Equal(new[] { second }, packaging.personnelShifts.Select(s => s.worker));
+        Assert.Equal(PersonnelState.Available, first.state);
+
+        Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/PackagingUnit(Clone)", $"click {Panel}/Tabs/StaffTab");
+        Assert.Equal("SimpleWorker 2", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Name"));
+        Assert.Equal("Shift: 22:00 -> 06:00", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/Info"));
+    }
 }
