@@ -281,14 +281,18 @@ public static partial class Scenes
             card.category = prefab.buildingType;
             Ui.Text(card.transform, "Name", prefab.buildingName);
             Ui.Text(card.transform, "Cost", $"{prefab.buildingCost:N0} coins");
-            card.lockOverlay = Ui.Obj("Lock", card.transform);
-            Ui.Text(card.lockOverlay.transform, "Label", "Locked");
             Ui.Button(card.transform, "ChooseButton", () =>
             {
                 mainGrid.SelectBuildable(buildable);
                 mainUi.CloseShopUI();
                 camera.SetBuildingMode(true);
             });
+            // The lock is an image stretched over the card and drawn last, so while shown it takes the card's taps.
+            var cover = Ui.Child<Image>(card.transform, "Lock");
+            cover.rectTransform.anchorMin = Vector2.zero;
+            cover.rectTransform.anchorMax = new Vector2(1f, 1f);
+            card.lockOverlay = cover.gameObject;
+            Ui.Text(card.lockOverlay.transform, "Label", "Locked");
             cards.Add(card);
         }
         var buildingManager = mainManagers.GetComponentInChildren<BuildingManager>();

@@ -108,7 +108,7 @@ public static class Host
             return "";
         }
         var button = go.GetComponent<Button>();
-        if (button == null || !go.activeInHierarchy || !button.interactable)
+        if (button == null || !go.activeInHierarchy || !button.interactable || Covered(go.transform))
             return "not clickable: " + path + "\n";
         // A click selects the button, and the event system logs a listener's exception and goes on.
         if (UnityEngine.EventSystems.EventSystem.current != null)
@@ -117,6 +117,26 @@ public static class Host
         catch (Exception e) { Debug.LogError(e); }
         Engine.Step(FrameStep);
         return "";
+    }
+
+    /// <summary>
+    /// Whether the engine's raycast hits something else first: an active graphic stretched over a parent of the
+    /// button and drawn after it (a later sibling of the button or of one of its parents).
+    /// </summary>
+    static bool Covered(Transform t)
+    {
+        for (; t.parent != null; t = t.parent)
+        {
+            bool after = false;
+            foreach (Transform s in t.parent)
+            {
+                var rect = (RectTransform)s;
+                if (after && s.gameObject.activeSelf && s.GetComponent<Graphic>() != null
+                    && rect.anchorMin == Vector2.zero && rect.anchorMax == new Vector2(1f, 1f)) return true;
+                after |= s == t;
+            }
+        }
+        return false;
     }
 
     static string Set(string arg)

@@ -86,10 +86,11 @@ public class BuildingTests : FarmTest
     [Fact]
     public void EachBuildingOpensItsPanelAndAnUpgradeCostsHalfThenAllOfThePrice()
     {
-        foreach (var name in new[] { "SmallCage", "LargeCage", "ExtraLargeCage", "RAS", "Office", "Storage", "PackagingUnit", "Laboratory" })
+        Ras();
+        foreach (var name in new[] { "SmallCage", "LargeCage", "ExtraLargeCage", "PackagingUnit", "Laboratory" }) Build(name);
+        foreach (var building in BuildingManager.Instance.allBuildings)
         {
-            var building = Build(name);
-            Run($"click World/Grid/{name}(Clone)");
+            Run($"click World/Grid/{building.name}");
             Assert.Equal(building.buildingName, Text("Canvas/BuildingPanel/General/Name"));
             Assert.Equal(building.buildingType != BuildingCategory.Cage && building.buildingType != BuildingCategory.RAS,
                 Active("Canvas/BuildingPanel/General/UpgradeButton"));
@@ -97,23 +98,24 @@ public class BuildingTests : FarmTest
         }
         Assert.Empty(Engine.Errors);
 
+        PlayerManager.Instance.SetMoney(100000);
         var fridge = Build("Fridge");
         Assert.Equal(720000f, fridge.maxFridgeCapacityKg);
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Upgrade Cost: 6,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
         Run("click Canvas/BuildingPanel/General/UpgradeButton");
         Assert.Equal(2, fridge.level);
         Assert.Equal(940000f, fridge.maxFridgeCapacityKg);
         Assert.Equal(100000 - 6000, PlayerManager.Instance.currentMoney);
 
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Upgrade Cost: 12,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
         Run("click Canvas/BuildingPanel/General/UpgradeButton");
         Assert.Equal(3, fridge.level);
         Assert.Equal(1160000f, fridge.maxFridgeCapacityKg);
         Assert.Equal(100000 - 18000, PlayerManager.Instance.currentMoney);
 
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Max Level Reached", Text("Canvas/BuildingPanel/General/UpgradeCost"));
     }
 
@@ -366,6 +368,14 @@ public class BuildingTests : FarmTest
         Install("SmallCage", 1);
         Run($"click {Panel}/CheckWaterTemperatureButton");
         Assert.Contains(Prompts(), p => p.StartsWith("Water temperature reading: "));
+    }
+
+    [Fact]
+    public void TheLockedRasCardTakesNoChoiceUntilItsRuleHolds()
+    {
+        Assert.StartsWith("not clickable", Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/RAS/ChooseButton"));
+        Assert.False(Active("Canvas/BuildConfirm/Buttons"));
+        Assert.Equal(BuildingCategory.RAS, Ras().buildingType);
     }
 
     [Fact]

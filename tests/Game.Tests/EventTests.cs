@@ -112,8 +112,7 @@ public class EventTests : FarmTest
     [Fact]
     public void APowerShortageEmptiesARasTankUnlessBackupPowerKeepsItsOxygenGoing()
     {
-        Build("Storage");
-        var ras = Build("RAS");
+        var ras = Ras();
         BuyFish(20000);
         BuyItems("RAS_DrumFilter", "RAS_BeadFilter", "RAS_MBBR", "RAS_Ozone", "RAS_OxygenSystem");
         Install("RAS", 5);

@@ -41,6 +41,15 @@ public abstract class FarmTest : GameTest
         return BuildingManager.Instance.allBuildings.Last();
     }
 
+    /// <summary>A RAS, chosen once an office, a storage and a fridge stand at level 2 as its unlock rule asks.</summary>
+    protected static Building Ras()
+    {
+        var needed = new[] { "Office", "Storage", "Fridge" };
+        foreach (var name in needed) Build(name);
+        foreach (var name in needed) Run($"click World/Grid/{name}(Clone)", $"click {Panel}/UpgradeButton");
+        return Build("RAS");
+    }
+
     /// <summary>Buys a pack of fingerlings in the shop's Fish tab; it goes to storage.</summary>
     protected static FishPackSimulator BuyFish(int count)
     {
@@ -188,8 +197,7 @@ public class FishTests : FarmTest
     [Fact]
     public void AFullRASTakesAPackPerTankAndItsButtonsStepThroughTheTanks()
     {
-        Build("Storage");
-        var ras = Build("RAS");
+        var ras = Ras();
         BuyFish(40000);
         BuyItems("RAS_DrumFilter", "RAS_BeadFilter", "RAS_MBBR", "RAS_Ozone", "RAS_OxygenSystem");
         Install("RAS", 5);
@@ -260,8 +268,7 @@ public class FishTests : FarmTest
     [Fact]
     public void AFullFeedShareGrowsTheFishByTheFeedWhileUnfedFishStarve()
     {
-        Build("Storage");
-        var ras = Build("RAS");
+        var ras = Ras();
         BuyFish(40000);
         BuyItems("RAS_DrumFilter", "RAS_BeadFilter", "RAS_MBBR", "RAS_Ozone", "RAS_OxygenSystem");
         Install("RAS", 5);
