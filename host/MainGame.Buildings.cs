@@ -281,14 +281,18 @@ public static partial class Scenes
             card.category = prefab.buildingType;
             Ui.Text(card.transform, "Name", prefab.buildingName);
             Ui.Text(card.transform, "Cost", $"{prefab.buildingCost:N0} coins");
-            card.lockOverlay = Ui.Obj("Lock", card.transform);
-            Ui.Text(card.lockOverlay.transform, "Label", "Locked");
             Ui.Button(card.transform, "ChooseButton", () =>
             {
                 mainGrid.SelectBuildable(buildable);
                 mainUi.CloseShopUI();
                 camera.SetBuildingMode(true);
             });
+            // The lock is an image stretched over the card and drawn last, so while shown it takes the card's taps.
+            var cover = Ui.Child<Image>(card.transform, "Lock");
+            cover.rectTransform.anchorMin = Vector2.zero;
+            cover.rectTransform.anchorMax = new Vector2(1f, 1f);
+            card.lockOverlay = cover.gameObject;
+            Ui.Text(card.lockOverlay.transform, "Label", "Locked");
             cards.Add(card);
         }
         var buildingManager = mainManagers.GetComponentInChildren<BuildingManager>();
@@ -320,10 +324,10 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The building panel: its general part (name, info, upgrade, health and fix, fishnet repair, close) and six
-    /// tabs whose panels are the fish, staff, feed, items, diagnosis and reports views (each tab's Button1..6 is
-    /// its Focus mark, which opening a building turns off). The items view is filled here; the fish, feed, staff
-    /// and lab areas give the rest their content.
+    /// The building panel: its general part (name, info, upgrade, health and fix, fishnet repair, temperature checks,
+    /// close) and six tabs whose panels are the fish, staff, feed, items, diagnosis and reports views (each tab's
+    /// Button1..6 is its Focus mark, which opening a building turns off). The items view is filled here; the fish,
+    /// feed, staff and lab areas give the rest their content.
     /// </summary>
     static void BuildBuildingPanel()
     {
@@ -341,6 +345,10 @@ public static partial class Scenes
         p.fixBuildingButton = Ui.Button(g, "FixButton");
         p.repairFishnetButton = Ui.Button(g, "RepairFishnetButton");
         p.repairFishnetButtonLabel = Ui.Text(p.repairFishnetButton.transform, "Label");
+        p.checkTemperatureButton = Ui.Button(g, "CheckTemperatureButton");
+        p.checkTemperatureButtonLabel = Ui.Text(p.checkTemperatureButton.transform, "Label");
+        p.checkCageWaterTemperatureButton = Ui.Button(g, "CheckWaterTemperatureButton");
+        p.checkCageWaterTemperatureButtonLabel = Ui.Text(p.checkCageWaterTemperatureButton.transform, "Label");
         p.fishnetHealthPanelRoot = Ui.Obj("FishnetHealth", g);
         p.fishnetHealthSlider = FilledSlider(p.fishnetHealthPanelRoot.transform, "Slider");
         p.fishnetHealthText = Ui.Text(p.fishnetHealthPanelRoot.transform, "Text");

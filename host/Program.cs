@@ -1,9 +1,11 @@
 // The start: plays the engine's part for the built game (Assembly-CSharp) and reads typed commands
 // in place of touches and a screen.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -76,15 +78,23 @@ public static class Host
     /// <summary>The object at a path of names from a scene root, or null.</summary>
     public static GameObject Find(string path)
     {
-        var names = path.Split('/', 2);
-        foreach (var root in Engine.RootObjects())
+        var steps = path.Split('/');
+        foreach (var root in Pick(Engine.RootObjects().Where(r => r != null).Select(r => r.transform), steps[0]))
         {
-            if (root == null || root.name != names[0]) continue;
-            if (names.Length == 1) return root;
-            var t = root.transform.Find(names[1]);
+            var t = root;
+            for (int i = 1; i < steps.Length && t != null; i++) t = Pick(t.Cast<Transform>(), steps[i]).FirstOrDefault();
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>The objects of a step's name, or for "Name[N]" the Nth active one of that name (counting from 1).</summary>
+    static IEnumerable<Transform> Pick(IEnumerable<Transform> objects, string step)
+    {
+        var m = Regex.Match(step, @"^(.*)\[(\d+)\]$");
+        if (!m.Success) return objects.Where(t => t.name == step);
+        int n = int.Parse(m.Groups[2].Value);
+        return objects.Where(t => t.name == m.Groups[1].Value && t.gameObject.activeInHierarchy).Skip(n - 1).Take(1);
     }
 
     static string Click(string path)
@@ -98,7 +108,7 @@ public static class Host
             return "";
         }
         var button = go.GetComponent<Button>();
-        if (button == null || !go.activeInHierarchy || !button.interactable)
+        if (button == null || !go.activeInHierarchy || !button.interactable || Covered(go.transform))
             return "not clickable: " + path + "\n";
         // A click selects the button, and the event system logs a listener's exception and goes on.
         if (UnityEngine.EventSystems.EventSystem.current != null)
@@ -107,6 +117,26 @@ public static class Host
         catch (Exception e) { Debug.LogError(e); }
         Engine.Step(FrameStep);
         return "";
+    }
+
+    /// <summary>
+    /// Whether the engine's raycast hits something else first: an active graphic stretched over a parent of the
+    /// button and drawn after it (a later sibling of the button or of one of its parents).
+    /// </summary>
+    static bool Covered(Transform t)
+    {
+        for (; t.parent != null; t = t.parent)
+        {
+            bool after = false;
+            foreach (Transform s in t.parent)
+            {
+                var rect = (RectTransform)s;
+                if (after && s.gameObject.activeSelf && s.GetComponent<Graphic>() != null
+                    && rect.anchorMin == Vector2.zero && rect.anchorMax == new Vector2(1f, 1f)) return true;
+                after |= s == t;
+            }
+        }
+        return false;
     }
 
     static string Set(string arg)
@@ -133,7 +163,10 @@ public static class Host
         return "";
     }
 
-    /// <summary>One finger (X1 Y1 X2 Y2) or two (a second X1 Y1 X2 Y2) from start to end: down, moved, up, a frame each.</summary>
+    /// <summary>
+    /// One finger (X1 Y1 X2 Y2) or two (a second X1 Y1 X2 Y2) from start to end: down, moved, up, a frame each,
+    /// then a frame with no finger down.
+    /// </summary>
     static string Drag(string arg)
     {
         var v = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
@@ -151,6 +184,7 @@ public static class Host
             Engine.Step(FrameStep);
         }
         Engine.SetTouches();
+        Engine.Step(FrameStep);
         return "";
     }
 

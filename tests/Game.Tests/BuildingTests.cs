@@ -86,10 +86,11 @@ public class BuildingTests : FarmTest
     [Fact]
     public void EachBuildingOpensItsPanelAndAnUpgradeCostsHalfThenAllOfThePrice()
     {
-        foreach (var name in new[] { "SmallCage", "LargeCage", "ExtraLargeCage", "RAS", "Office", "Storage", "PackagingUnit", "Laboratory" })
+        Ras();
+        foreach (var name in new[] { "SmallCage", "LargeCage", "ExtraLargeCage", "PackagingUnit", "Laboratory" }) Build(name);
+        foreach (var building in BuildingManager.Instance.allBuildings)
         {
-            var building = Build(name);
-            Run($"click World/Grid/{name}(Clone)");
+            Run($"click World/Grid/{building.name}");
             Assert.Equal(building.buildingName, Text("Canvas/BuildingPanel/General/Name"));
             Assert.Equal(building.buildingType != BuildingCategory.Cage && building.buildingType != BuildingCategory.RAS,
                 Active("Canvas/BuildingPanel/General/UpgradeButton"));
@@ -97,23 +98,24 @@ public class BuildingTests : FarmTest
         }
         Assert.Empty(Engine.Errors);
 
+        PlayerManager.Instance.SetMoney(100000);
         var fridge = Build("Fridge");
         Assert.Equal(720000f, fridge.maxFridgeCapacityKg);
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Upgrade Cost: 6,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
         Run("click Canvas/BuildingPanel/General/UpgradeButton");
         Assert.Equal(2, fridge.level);
         Assert.Equal(940000f, fridge.maxFridgeCapacityKg);
         Assert.Equal(100000 - 6000, PlayerManager.Instance.currentMoney);
 
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Upgrade Cost: 12,000 coins", Text("Canvas/BuildingPanel/General/UpgradeCost"));
         Run("click Canvas/BuildingPanel/General/UpgradeButton");
         Assert.Equal(3, fridge.level);
         Assert.Equal(1160000f, fridge.maxFridgeCapacityKg);
         Assert.Equal(100000 - 18000, PlayerManager.Instance.currentMoney);
 
-        Run("click World/Grid/Fridge(Clone)");
+        Run("click World/Grid/Fridge(Clone)[2]");
         Assert.Equal("Max Level Reached", Text("Canvas/BuildingPanel/General/UpgradeCost"));
     }
 
@@ -335,5 +337,51 @@ public class BuildingTests : FarmTest
 
         Run("click Canvas/HUD/ResetCameraButton", "wait 0.1");
         Assert.Equal(new Vector3(0f, 30f, 0f), camera.transform.position);
+    }
+
+    [Fact]
+    public void AStaffedOfficeReadsTheFarmTemperatureUnlessAnOutageTakesItsSensors()
+    {
+        Build("Office");
+        Staff(PersonnelType.Admin, 1);
+        Days(3);
+        Run("click World/Grid/Office(Clone)", $"click {Panel}/CheckTemperatureButton");
+        // Prompts keep printable ASCII only, so the degree sign shows on the HUD alone.
+        string reading = $"{GameTimeManager.Instance.CurrentTemperature:F1}";
+        Assert.Contains($"Farm temperature: {reading}C", Prompts());
+        Assert.Equal($"{reading}°C", Text("Canvas/HUD/Temperature"));
+
+        Run("click Trigger Power Shortage (1 day)", $"click {Panel}/CheckTemperatureButton");
+        Assert.Contains("Power outage: office sensors are offline today.", Prompts());
+    }
+
+    [Fact]
+    public void ACageReadsItsWaterTemperatureOnlyWithAThermometer()
+    {
+        Build("Storage");
+        Build("SmallCage");
+        BuyItems("Thermometer");
+        Run("click World/Grid/SmallCage(Clone)");
+        Assert.Equal("Install Thermometer", Text($"{Panel}/CheckWaterTemperatureButton/Label"));
+        Assert.StartsWith("not clickable", Run($"click {Panel}/CheckWaterTemperatureButton"));
+
+        Install("SmallCage", 1);
+        Run($"click {Panel}/CheckWaterTemperatureButton");
+        Assert.Contains(Prompts(), p => p.StartsWith("Water temperature reading: "));
+    }
+
+    [Fact]
+    public void TheLockedRasCardTakesNoChoiceUntilItsRuleHolds()
+    {
+        Assert.StartsWith("not clickable", Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/RAS/ChooseButton"));
+        Assert.False(Active("Canvas/BuildConfirm/Buttons"));
+        Assert.Equal(BuildingCategory.RAS, Ras().buildingType);
+    }
+
+    [Fact]
+    public void TwoPinchesInARowEachZoomByTheirOwnDistance()
+    {
+        Run("drag 400 500 300 500 600 500 700 500", "drag 400 500 300 500 600 500 700 500");
+        Assert.Equal(20f, Host.Find("World/Main Camera").GetComponent<Camera>().fieldOfView, 3);
     }
 }
