@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public enum FindObjectsInactive
     {
-        Exclude,
         Include
     }
 

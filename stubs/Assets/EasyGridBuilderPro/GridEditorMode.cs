@@ -4,7 +4,6 @@ namespace SoulGames.EasyGridBuilderPro
     public enum GridEditorMode
     {
         None,
-        GridLite,
-        GridPro
+        GridLite
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the asset-store package Easy Grid Builder Pro: the scene's list of grids (the scene fills it)
-// and the grid that building goes to (the first one unless the scene sets another).
+// and the grid that building goes to (the scene sets it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,10 +16,6 @@ namespace SoulGames.EasyGridBuilderPro
         private void Awake()
         {
             Instance = this;
-            if (activeGridSystem == null && easyGridBuilderProList.Count > 0)
-            {
-                activeGridSystem = easyGridBuilderProList[0];
-            }
         }
     }
 }

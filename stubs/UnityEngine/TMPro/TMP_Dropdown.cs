@@ -13,41 +13,22 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
-            [SerializeField] private Color m_Color = Color.white;
-
-            public OptionData()
-            {
-            }
 
             public OptionData(string text)
             {
                 m_Text = text;
             }
 
+            // Nothing is drawn, so the image and colour are not kept.
             public OptionData(string text, Sprite image, Color color)
             {
                 m_Text = text;
-                m_Image = image;
-                m_Color = color;
             }
 
             public string text
             {
                 get { return m_Text; }
                 set { m_Text = value; }
-            }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
-            }
-
-            public Color color
-            {
-                get { return m_Color; }
-                set { m_Color = value; }
             }
         }
 
