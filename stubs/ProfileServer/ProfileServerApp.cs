@@ -120,7 +120,7 @@ internal class ProfileStore
                     .Select(p => new ScoreboardEntry { Score = p.BestScore, SpeciesTab = "all", UpdatedAt = p.UpdatedAt, Owner = p })
                 : players.Where(p => p.BestByTab.ContainsKey(tab))
                     .Select(p => new ScoreboardEntry { Score = p.BestByTab[tab].Score, SpeciesTab = tab, UpdatedAt = p.BestByTab[tab].UpdatedAt, Owner = p });
-            ScoreboardEntry[] top = entries.OrderByDescending(e => e.Score).Take(Math.Clamp(limit, 1, 200)).ToArray();
+            ScoreboardEntry[] top = entries.OrderByDescending(e => e.Score).Take(limit).ToArray();
             return Results.Ok(new ScoreboardEnvelope { Success = true, Message = "ok", Entries = top });
         }
     }
@@ -171,7 +171,6 @@ internal class ScoreRequest
     public int Score { get; set; }
     public string Result { get; set; }
     public string SpeciesTab { get; set; }
-    public string Reason { get; set; }
     public int RunPlayTimeSeconds { get; set; }
     public int RunSimDays { get; set; }
     public float RunTotalGhg { get; set; }
@@ -185,7 +184,6 @@ internal class Player
     public int BestScore { get; set; }
     public int TotalWins { get; set; }
     public int TotalLosses { get; set; }
-    public bool ManualRewardsEnabled { get; set; }
     public int RewardCategory { get; set; }
     public int RewardTier { get; set; }
     public int RewardRank { get; set; }
