@@ -15,9 +15,6 @@ public class BackendRewardFlagService : MonoBehaviour
     public static event Action<RewardCategory> OnRewardCategoryChanged;
     public static event Action<bool, bool> OnRewardFlagChanged;
 
-    [Header("Behavior")]
-    [SerializeField] private bool refreshOnStart = true;
-
     private void Awake()
     {
         Instance = this;
@@ -33,10 +30,7 @@ public class BackendRewardFlagService : MonoBehaviour
 
     private void Start()
     {
-        if (refreshOnStart)
-        {
-            RefreshFromBackend();
-        }
+        RefreshFromBackend();
     }
 
     public void RefreshFromBackend()
