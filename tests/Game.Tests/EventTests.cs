@@ -131,13 +131,8 @@ public class EventTests : FarmTest
     }
 
     [Fact]
-    public void TheDevPanelsStormDamagesTheBuildingsAndAPredatorSparesEmptyCages()
+    public void APredatorSparesAFarmWithoutFish()
     {
-        var office = Build("Office");
-        Run("click Trigger Storm NOW");
-        Assert.Equal("Storm", Text("Canvas/EventPopup/Panel/Title"));
-        Assert.Equal(98f, office.GetComponent<BuildingHealth>().healthPercent);
-
         Run("click Trigger Predator Attack NOW");
         Assert.Equal("A predator approached, but your cages were empty - no damage this time.", Prompts()[0]);
     }

@@ -30,6 +30,7 @@ public class LobbyTests : GameTest
     [Fact]
     public void AChosenLocationAndSpeciesStartANewGame()
     {
+        GameSession.Instance.StartSandboxRun("Rhode", "Corvina"); // as a sandbox run leaves the session
         Assert.Equal("", Run("click Canvas/LocationPicker/Right", "click Canvas/LocationPicker/Right",
             "click Canvas/LocationPicker/ChooseFish", "click Canvas/FishPicker/Right", "click Canvas/FishPicker/Confirm"));
         Assert.Equal("Lobby_Scene", ActiveScene);
@@ -38,6 +39,7 @@ public class LobbyTests : GameTest
         Assert.Equal("Reno", GameSession.Instance.selectedLocationId);
         Assert.Equal("Red Drum", GameSession.Instance.selectedFishId);
         Assert.False(GameSession.Instance.isTutorialRun);
+        Assert.False(GameSession.Instance.isSandboxRun || GameSession.Instance.disableWinCondition);
     }
 
     [Fact]
@@ -52,6 +54,7 @@ public class LobbyTests : GameTest
     [Fact]
     public void SandboxStartsAtRhodeWithCorvinaAndNoWinCheck()
     {
+        GameSession.Instance.RequestContinueLoad(); // as a continued game leaves the session
         Assert.Equal("", Run("click Canvas/Sandbox"));
         Assert.Equal("MainGame_Scene", ActiveScene);
         var session = GameSession.Instance;
@@ -59,6 +62,7 @@ public class LobbyTests : GameTest
         Assert.Equal("Corvina", session.selectedFishId);
         Assert.True(session.isSandboxRun);
         Assert.True(session.disableWinCondition);
+        Assert.False(session.loadFromSaveRequested);
     }
 
     [Fact]
@@ -107,9 +111,8 @@ public class LobbyTests : GameTest
         ProfileTests.WaitUntil(() => Host.Find("Canvas/Profile/Panel/Submit").GetComponent<UnityEngine.UI.Button>().interactable);
         Run("click Canvas/Profile/Panel/Submit");
 
-        PlayerIdentity.IsValidUsername("", out string message);
         var status = Host.Find("Canvas/Profile/Panel/Status").GetComponent<TMP_Text>();
-        Assert.Equal(message, status.text);
+        Assert.Equal("Username cannot be empty.", status.text);
         Assert.Equal(Color.red, status.color);
         Assert.False(PlayerIdentity.HasUsername);
         Assert.True(Host.Find("Canvas/Profile/Panel").activeInHierarchy);
@@ -170,7 +173,9 @@ public class LobbyTests : GameTest
     {
         Assert.Equal("", Run("click Canvas/Notice"));
         Assert.Equal("Notice_Scene", ActiveScene);
-        Run("wait 10.5");
+        Run("wait 9.5");
+        Assert.Equal("Notice_Scene", ActiveScene);
+        Run("wait 1");
         Assert.Equal("Lobby_Scene", ActiveScene);
         Assert.StartsWith("not clickable", Run("click Canvas/Notice"));
     }

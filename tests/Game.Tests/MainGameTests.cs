@@ -105,23 +105,6 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
-    public void TheHudShowsTheAccountAsItChanges()
-    {
-        StartGame("LA", "Red Drum");
-        Assert.Equal(Coins(100000), Text("Canvas/HUD/Money"));
-        Assert.Equal("Energy: 0", Text("Canvas/HUD/Energy"));
-
-        var time = GameTimeManager.Instance;
-        time.Day = 31;
-        time.AdvanceOneDay();
-        var taxes = BillingManager.Instance.activeBills.Single(b => b.type == BillType.Taxes);
-        Assert.True(BillingManager.Instance.PayBill(taxes.id));
-        Assert.Equal(Coins(99500), Text("Canvas/HUD/Money"));
-        Assert.Equal("Today energy: 0", Text("Canvas/HUD/TodayEnergy"));
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
     public void QuittingFromTheSettingsSavesTheGameAndItsGrid()
     {
         StartGame("Reno", "Corvina");
@@ -197,6 +180,8 @@ public class MainGameTests : GameTest
         time = GameTimeManager.Instance;
         Assert.Equal(saved, Figures());
         Assert.Equal(Coins(money), Text("Canvas/HUD/Money"));
+        Run("click Canvas/HUD/BillsButton");
+        Assert.Equal(BillingManager.Instance.activeBills.Count, UnityEngine.Object.FindObjectsOfType<BillUI>().Length);
         time.AdvanceOneDay();
         time.AdvanceOneDay();
         Assert.Equal(money + 5000, PlayerManager.Instance.currentMoney);

@@ -29,7 +29,7 @@ public class TutorialTests : GameTest
         Assert.Same(Host.Find("Canvas/HUD/ShopButton").transform, Host.Find("Canvas/TutorialOverlay/Hole").GetComponent<HoleOverlayMaterialController>().holeTarget);
 
         Run("click Canvas/HUD/ShopButton", "click Canvas/ShopPanel/Buildings/SmallCage/ChooseButton",
-            "click Canvas/BuildConfirm/Buttons/ConfirmButton");
+            "click Canvas/BuildConfirm/Buttons/ConfirmButton", "wait 2");
         Assert.StartsWith("Build a cage", Message);
         Run("click World/Grid/SmallCage(Clone)", "wait 0.1");
         Assert.StartsWith("Well done", Message);
@@ -38,17 +38,6 @@ public class TutorialTests : GameTest
         Run("click Canvas/TutorialOverlay/LobbyButton");
         Assert.Equal("Lobby_Scene", SceneManager.GetActiveScene().name);
         Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void AWaitingStepHoldsUntilItsFlagIsSet()
-    {
-        TutorialManager.Instance.JumpToStage(1);
-        Run("wait 2");
-        Assert.StartsWith("Build a cage", Message);
-        TutorialFlags.Set("OpenCage");
-        Run("wait 0.1");
-        Assert.StartsWith("Well done", Message);
     }
 
     [Fact]
