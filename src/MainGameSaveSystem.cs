@@ -404,7 +404,7 @@ public class MainGameSaveSystem : MonoBehaviour
         }
 
         // Passes false because during teardown the active scene may no longer be the main scene.
-        // The tutorial check in SaveNow still applies.
+        // The tutorial and sandbox check in SaveNow still applies.
         SaveNow(false);
     }
 
@@ -477,8 +477,8 @@ public class MainGameSaveSystem : MonoBehaviour
             return;
         }
 
-        // Tutorial runs are never written, even when SaveNow is called with false.
-        if (GameSession.Instance != null && GameSession.Instance.isTutorialRun)
+        // Tutorial and sandbox runs are never written, even when SaveNow is called with false.
+        if (GameSession.Instance != null && (GameSession.Instance.isTutorialRun || GameSession.Instance.isSandboxRun))
         {
             return;
         }
@@ -522,89 +522,93 @@ public class MainGameSaveSystem : MonoBehaviour
             yield break;
         }
 
-        string json = File.ReadAllText(SavePath);
-        // Fields missing from older files keep the initializers declared on the save classes. This
-        // is why they carry defaults such as -1 ids, a growth multiplier of 1, and a score of 100.
-        GameSaveData data = JsonUtility.FromJson<GameSaveData>(json);
-        if (data == null)
+        try
         {
-            isLoading = false;
-            yield break;
-        }
+            string json = File.ReadAllText(SavePath);
+            // Fields missing from older files keep the initializers declared on the save classes. This
+            // is why they carry defaults such as -1 ids, a growth multiplier of 1, and a score of 100.
+            GameSaveData data = JsonUtility.FromJson<GameSaveData>(json);
+            if (data == null)
+            {
+                isLoading = false;
+                yield break;
+            }
 
-        // Session, time and player are applied before the grid waits because they do not depend on
-        // placed buildings.
-        ApplySession(data.session);
-        ApplyTime(data.time);
-        ApplyPlayer(data.player);
+            // Session, time and player are applied before the grid waits because they do not depend on
+            // placed buildings.
+            ApplySession(data.session);
+            ApplyTime(data.time);
+            ApplyPlayer(data.player);
 
-        // Grid roots can take a few frames to restore user-placed objects in some scenes/scales.
-        // Wait until grids are actually initialized before loading placements and relinking buildings.
-        yield return WaitForGridSystemsToInitialize(4f);
+            // Grid roots can take a few frames to restore user-placed objects in some scenes/scales.
+            // Wait until grids are actually initialized before loading placements and relinking buildings.
+            yield return WaitForGridSystemsToInitialize(4f);
 
-        // Placements must exist before the building cache and key lookup are built. Keys come from
-        // live transforms.
-        LoadAllGrids();
-        // Wait until the number of restored buildings stops changing.
-        yield return WaitForBuildingsToStabilize(3.0f, 10); 
-
-        // allBuildings is rebuilt from the scene so it only holds what the grid load produced.
-        RebuildBuildingManagerCache();
-
-        // Recovery path: some projects occasionally restore placements a bit later than expected.
-        // If we have saved building data and currently none are present, force one extra load/cache rebuild.
-        if (data.buildings != null && data.buildings.Count > 0 && FindObjectsOfType<Building>(true).Length == 0)
-        {
+            // Placements must exist before the building cache and key lookup are built. Keys come from
+            // live transforms.
             LoadAllGrids();
-            yield return WaitForBuildingsToStabilize(2.0f, 8);
+            // Wait until the number of restored buildings stops changing.
+            yield return WaitForBuildingsToStabilize(3.0f, 10); 
+
+            // allBuildings is rebuilt from the scene so it only holds what the grid load produced.
             RebuildBuildingManagerCache();
+
+            // Recovery path: some projects occasionally restore placements a bit later than expected.
+            // If we have saved building data and currently none are present, force one extra load/cache rebuild.
+            if (data.buildings != null && data.buildings.Count > 0 && FindObjectsOfType<Building>(true).Length == 0)
+            {
+                LoadAllGrids();
+                yield return WaitForBuildingsToStabilize(2.0f, 8);
+                RebuildBuildingManagerCache();
+            }
+
+            // Everything below resolves references through this lookup. Loose matches add aliases to
+            // it, so later steps reuse them.
+            Dictionary<string, Building> buildingByKey = BuildBuildingLookup();
+            // ApplyBuildings clears all fish, personnel, feed, item and shift links first. It must run
+            // before every step that re-adds those links.
+            ApplyBuildings(data.buildings, buildingByKey);
+            // Feed must be rebuilt before the building links. ApplyBuildingPersonnelAndFeedLinks looks
+            // feed up by name in FeedManager.allFeed.
+            ApplyFeedInventory(data.feedInventory);
+
+            // The returned map is keyed by the saved personnel id. Building, slot and bill links all
+            // depend on it, so it must come before them.
+            Dictionary<int, PersonnelData> personnelById = ApplyPersonnelInventory(data.personnel);
+            ApplyBuildingPersonnelAndFeedLinks(data.buildings, buildingByKey, personnelById);
+            ApplyPersonnelSlotLinks(data.personnel, personnelById, buildingByKey);
+            // Items are recreated in storage here. Their building assignments are applied later, after
+            // fish, by ApplyItemAssignments.
+            ApplyItemInventory(data.items);
+
+            // Fish need the buildings already resolved. Market entries refer to fish by id, so
+            // ApplyMarket must run after this.
+            Dictionary<int, FishPackSimulator> fishById = RestoreFish(data.fish, buildingByKey);
+            ApplyFishLocations(data.fish, fishById, buildingByKey);
+            ApplyItemAssignments(data.items, buildingByKey);
+
+            // Bills link to personnel through the map built above.
+            ApplyBilling(data.billing, personnelById);
+            ApplyChallenges(data.challenges);
+            ApplyMarket(data.market, fishById);
+            ApplyDelayedPayments(data.delayedPayments);
+
+            PlayerManager.Instance?.UpdateUI();
+            GameTimeManager.Instance?.UpdateTemperatureUI();
+            // UpdateDateUI is called by name. If no such method exists, nothing happens.
+            InvokePrivate(GameTimeManager.Instance, "UpdateDateUI");
+
+            GameUIManager.Instance?.RefreshBillsAlert();
+            GuideManager.Instance?.CheckProgress();
         }
-
-        // Everything below resolves references through this lookup. Loose matches add aliases to
-        // it, so later steps reuse them.
-        Dictionary<string, Building> buildingByKey = BuildBuildingLookup();
-        // ApplyBuildings clears all fish, personnel, feed, item and shift links first. It must run
-        // before every step that re-adds those links.
-        ApplyBuildings(data.buildings, buildingByKey);
-        // Feed must be rebuilt before the building links. ApplyBuildingPersonnelAndFeedLinks looks
-        // feed up by name in FeedManager.allFeed.
-        ApplyFeedInventory(data.feedInventory);
-
-        // The returned map is keyed by the saved personnel id. Building, slot and bill links all
-        // depend on it, so it must come before them.
-        Dictionary<int, PersonnelData> personnelById = ApplyPersonnelInventory(data.personnel);
-        ApplyBuildingPersonnelAndFeedLinks(data.buildings, buildingByKey, personnelById);
-        ApplyPersonnelSlotLinks(data.personnel, personnelById, buildingByKey);
-        // Items are recreated in storage here. Their building assignments are applied later, after
-        // fish, by ApplyItemAssignments.
-        ApplyItemInventory(data.items);
-
-        // Fish need the buildings already resolved. Market entries refer to fish by id, so
-        // ApplyMarket must run after this.
-        Dictionary<int, FishPackSimulator> fishById = RestoreFish(data.fish, buildingByKey);
-        ApplyFishLocations(data.fish, fishById, buildingByKey);
-        ApplyItemAssignments(data.items, buildingByKey);
-
-        // Bills link to personnel through the map built above.
-        ApplyBilling(data.billing, personnelById);
-        ApplyChallenges(data.challenges);
-        ApplyMarket(data.market, fishById);
-        ApplyDelayedPayments(data.delayedPayments);
-
-        PlayerManager.Instance?.UpdateUI();
-        GameTimeManager.Instance?.UpdateTemperatureUI();
-        // UpdateDateUI is called by name. If no such method exists, nothing happens.
-        InvokePrivate(GameTimeManager.Instance, "UpdateDateUI");
-
-        GameUIManager.Instance?.RefreshBillsAlert();
-        GuideManager.Instance?.CheckProgress();
-
-        // Marks the system initialized after a manual load too, so autosave and OnDestroy saving
-        // are enabled.
-        initialized = true;
-        // isLoading is cleared only on normal completion. It blocks TryAutoSave and OnDestroy
-        // saves while the load is under way.
-        isLoading = false;
+        finally
+        {
+            // Marks the system initialized after a manual load too, so autosave and OnDestroy
+            // saving are enabled, also when a step of the load throws.
+            initialized = true;
+            // isLoading blocks TryAutoSave and OnDestroy saves while the load is under way.
+            isLoading = false;
+        }
     }
 
     /// <summary>

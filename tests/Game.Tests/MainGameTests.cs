@@ -129,7 +129,9 @@ public class MainGameTests : GameTest
         Assert.Equal("MainGame_Scene", SceneManager.GetActiveScene().name);
         GameTimeManager.Instance.AdvanceOneDay();
         ReturnToLobby();
-        Run("click Canvas/Sandbox", "wait 1", "quit");
+        Run("click Canvas/Sandbox", "wait 1");
+        SceneManager.LoadScene("Lobby_Scene");
+        Run("wait 0.1", "click Canvas/Sandbox", "wait 1", "quit");
 
         Assert.False(File.Exists(MainGameSaveSystem.GetSavePath()));
         Assert.Empty(Engine.Errors);
@@ -186,6 +188,12 @@ public class MainGameTests : GameTest
         time.AdvanceOneDay();
         Assert.Equal(money + 5000, PlayerManager.Instance.currentMoney);
         Assert.Empty(Engine.Errors);
+
+        // A corrupted save fails to load, and the run still saves over it when the player quits.
+        ReturnToLobby();
+        File.WriteAllText(MainGameSaveSystem.GetSavePath(), "{ corrupted");
+        Run("click Canvas/SaveButtons/Continue", "wait 1", "click Canvas/HUD/SettingsButton", "click Canvas/SettingsPanel/QuitButton");
+        Assert.Contains("\"absoluteDay\": 0", File.ReadAllText(MainGameSaveSystem.GetSavePath()));
     }
 
     [Fact]
