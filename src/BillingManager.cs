@@ -262,10 +262,10 @@ public class BillingManager : MonoBehaviour
             // ❗ SALARY MOOD PENALTY
             if (bill.label.Contains("Salary"))
             {
-                // The person is found by stripping " Salary" from the label, so renaming staff or
-                // two with the same name breaks the match.
+                // The bill's own person is used; stripping " Salary" from the label is the fallback
+                // for a bill without one.
                 string personName = bill.label.Replace(" Salary", "");
-                var p = PersonnelManager.Instance.allPersonnel.Find(x => x.name == personName);
+                var p = bill.linkedPerson ?? PersonnelManager.Instance.allPersonnel.Find(x => x.name == personName);
 
                 if (p != null)
                     PersonnelMoodSystem.Instance.ApplyUnpaidSalaryToPerson(p, salaryMoodPenalty);

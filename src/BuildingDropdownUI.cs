@@ -122,7 +122,7 @@ public class BuildingDropdownUI : MonoBehaviour
         {
             // Only buildings that CanAssignTo accepts become options, so option 3 means
             // validBuildings[3] whatever order allBuildings has.
-            if (worker.CanAssignTo(b))
+            if (worker != null && worker.CanAssignTo(b))
             {
                 validBuildings.Add(new BuildingInfo { building = b, name = b.buildingName, icon = b.buildingIcon });
                 string label = multiSelectMode ? "[ ] " + b.buildingName : b.buildingName;

@@ -32,10 +32,14 @@ public class BuildingUnlockManager : MonoBehaviour
     public bool IsUnlocked(BuildingCategory category, int level = 1)
     {
         // Special RAS unlock rule:
-        // RAS unlocks once at least one Office, one Storage, and one Fridge all reach level 2.
+        // RAS unlocks once at least one Office, one Storage, and one Fridge all reach level 2, or
+        // at once in a tutorial run with unlockRASDuringTutorial set.
         // This is independent from hardcoded UnlockCondition entries.
         if (category == BuildingCategory.RAS)
         {
+            if (unlockRASDuringTutorial && GameSession.Instance != null && GameSession.Instance.isTutorialRun)
+                return true;
+
             return HasBuildingWithLevelAtLeast(BuildingCategory.Office, 2)
                 && HasBuildingWithLevelAtLeast(BuildingCategory.Storage, 2)
                 && HasBuildingWithLevelAtLeast(BuildingCategory.Fridge, 2);

@@ -150,7 +150,8 @@ public class DevEventTester : MonoBehaviour
         {
             // Adds a BuildingCapabilities component when missing, so the first toggle on a new
             // building turns the flag on from its default.
-            var c = b.GetComponent<BuildingCapabilities>() ?? b.gameObject.AddComponent<BuildingCapabilities>();
+            var c = b.GetComponent<BuildingCapabilities>();
+            if (c == null) c = b.gameObject.AddComponent<BuildingCapabilities>();
             c.hasBackupGenerator = !c.hasBackupGenerator;
             // One prompt per office, so several offices show several prompts.
             PromptsManager.Instance.CreateNewPrompt($"Office backup generator = {c.hasBackupGenerator}");
@@ -161,7 +162,8 @@ public class DevEventTester : MonoBehaviour
     {
         foreach (var b in BuildingManager.Instance.GetCageBuildings())
         {
-            var c = b.GetComponent<BuildingCapabilities>() ?? b.gameObject.AddComponent<BuildingCapabilities>();
+            var c = b.GetComponent<BuildingCapabilities>();
+            if (c == null) c = b.gameObject.AddComponent<BuildingCapabilities>();
             c.hasLights = !c.hasLights;
         }
         // Each cage flips on its own, so cages that were out of step stay out of step after the
@@ -173,7 +175,8 @@ public class DevEventTester : MonoBehaviour
     {
         foreach (var b in BuildingManager.Instance.GetRASBuildings())
         {
-            var c = b.GetComponent<BuildingCapabilities>() ?? b.gameObject.AddComponent<BuildingCapabilities>();
+            var c = b.GetComponent<BuildingCapabilities>();
+            if (c == null) c = b.gameObject.AddComponent<BuildingCapabilities>();
             c.hasBackupGenerator = !c.hasBackupGenerator;
             PromptsManager.Instance.CreateNewPrompt($"RAS generator = {c.hasBackupGenerator}");
         }
@@ -183,7 +186,8 @@ public class DevEventTester : MonoBehaviour
     {
         foreach (var b in BuildingManager.Instance.GetRASBuildings())
         {
-            var c = b.GetComponent<BuildingCapabilities>() ?? b.gameObject.AddComponent<BuildingCapabilities>();
+            var c = b.GetComponent<BuildingCapabilities>();
+            if (c == null) c = b.gameObject.AddComponent<BuildingCapabilities>();
             c.hasOxygenSystem = !c.hasOxygenSystem;
             PromptsManager.Instance.CreateNewPrompt($"RAS oxygen system = {c.hasOxygenSystem}");
         }

@@ -180,13 +180,14 @@ public class GameTimeManager : MonoBehaviour
         {
             currentTime -= secondsPerHour;
             Hour++;
-            OnHourChanged?.Invoke();
 
             if (Hour >= 24)
             {
                 Hour = 0;
                 AdvanceOneDay();
             }
+            // Raised after the rollover, so listeners never see hour 24.
+            OnHourChanged?.Invoke();
         }
         //Normal gameplay: update sliders based on current temp
         if (temperatureSlider != null)
@@ -259,6 +260,7 @@ public class GameTimeManager : MonoBehaviour
         }
 
         UpdateTemperature();
+        UpdateTemperatureUI();
         OnDayChanged?.Invoke();
         UpdateDateUI();
 

@@ -132,9 +132,9 @@ public class PersonnelData
             return;
 
         var oldBuilding = cageSlotBuildings[slotIndex];
-        // Replacing a slot drops the old building from assignedBuildings, even if another slot
+        // Replacing a slot drops the old building from assignedBuildings, unless another slot
         // still holds it.
-        if (oldBuilding != null && oldBuilding != building)
+        if (oldBuilding != null && oldBuilding != building && cageSlotBuildings.FindAll(s => s == oldBuilding).Count == 1)
             assignedBuildings.Remove(oldBuilding);
 
         cageSlotBuildings[slotIndex] = building;

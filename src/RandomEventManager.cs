@@ -443,11 +443,11 @@ public class RandomEventManager : MonoBehaviour
             // Adds a health component on demand so every cage and building can be damaged.
             if (bh == null) bh = cage.gameObject.AddComponent<BuildingHealth>();
 
-            // A fully repaired cage takes no structural damage; otherwise 59 or less loses 40,
-            // above 59 is destroyed outright.
+            // A fully repaired cage takes no structural damage; otherwise above 59 loses 40,
+            // 59 or less is destroyed outright.
             if (!bh.IsFullyRepaired())
             {
-                if (bh.healthPercent <= 59f)
+                if (bh.healthPercent > 59f)
                 {
                     bh.DamagePercent(40f);
                 }

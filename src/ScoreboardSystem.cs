@@ -291,7 +291,10 @@ public class ScoreboardSystem : MonoBehaviour, ISimulatable
         bool isSandbox = GameSession.Instance != null && GameSession.Instance.isSandboxRun;
         if (!isSandbox)
         {
-            StartCoroutine(SubmitScoreboardRoutine());
+            // Run on the session, which outlives this scene, so a return to the lobby does not
+            // stop the submission.
+            MonoBehaviour runner = GameSession.Instance != null ? (MonoBehaviour)GameSession.Instance : this;
+            runner.StartCoroutine(SubmitScoreboardRoutine());
         }
     }
 
@@ -308,6 +311,12 @@ public class ScoreboardSystem : MonoBehaviour, ISimulatable
         // popup shows.
         int frozenScore = Mathf.Max(0, Mathf.RoundToInt(currentPoints));
         string speciesTab = ResolveSpeciesTab();
+        // The run's figures are read before the first wait too, while this scene still stands.
+        int timePlayedSeconds = Mathf.Max(0, Mathf.RoundToInt(sessionPlaySeconds));
+        int daysPlayed = GetRunElapsedDays();
+        float emissions = PlayerManager.Instance != null
+            ? Mathf.Max(0f, PlayerManager.Instance.GetTotalGHGEmissions())
+            : 0f;
 
         bool done = false;
         // The profile is registered or updated before the score is sent, so the server already
@@ -323,12 +332,6 @@ public class ScoreboardSystem : MonoBehaviour, ISimulatable
             });
 
         while (!done) yield return null;
-
-        int timePlayedSeconds = Mathf.Max(0, Mathf.RoundToInt(sessionPlaySeconds));
-        int daysPlayed = GetRunElapsedDays();
-        float emissions = PlayerManager.Instance != null
-            ? Mathf.Max(0f, PlayerManager.Instance.GetTotalGHGEmissions())
-            : 0f;
 
         done = false;
         yield return PlayerProfileApiClient.SubmitScoreboard(

@@ -3,14 +3,22 @@ using UnityEngine;
 public class TestTimeline : MonoBehaviour
 {
     private int keyPresses = 0;
+    private System.Action logDay;
 
     void Start()
     {
-        // The lambda is never unsubscribed, so it keeps logging after this object is destroyed.
-        GameTimeManager.Instance.OnDayChanged += () =>
+        // Kept in a field so OnDestroy can unsubscribe it.
+        logDay = () =>
         {
             Debug.Log($"Day {GameTimeManager.Instance.Day}/{GameTimeManager.Instance.Month}/{GameTimeManager.Instance.Year}");
         };
+        GameTimeManager.Instance.OnDayChanged += logDay;
+    }
+
+    void OnDestroy()
+    {
+        if (GameTimeManager.Instance != null)
+            GameTimeManager.Instance.OnDayChanged -= logDay;
     }
 
     void Update()
@@ -30,17 +38,18 @@ public class TestTimeline : MonoBehaviour
 
     private void ScheduleDelayedEvent()
     {
-        // Example: day 25 of month 12 gives day 35, which becomes day 5 of month 1 of the next
+        // Example: day 25 of month 12 gives day 35, which becomes day 4 of month 1 of the next
         // year.
         int triggerDay = GameTimeManager.Instance.Day + 10;
         int triggerMonth = GameTimeManager.Instance.Month;
         int triggerYear = GameTimeManager.Instance.Year;
 
-        // Assumes every month has 30 days; a day past 30 rolls into the next month and December
-        // rolls into January of the next year.
-        if (triggerDay > 30)
+        // A day past the month's length rolls into the next month and December rolls into
+        // January of the next year.
+        int daysInMonth = System.DateTime.DaysInMonth(triggerYear, triggerMonth);
+        if (triggerDay > daysInMonth)
         {
-            triggerDay -= 30;
+            triggerDay -= daysInMonth;
             triggerMonth++;
             if (triggerMonth > 12)
             {

@@ -42,7 +42,8 @@ public class TimelineManager : MonoBehaviour
         int currentMonth = GameTimeManager.Instance.Month;
         int currentYear = GameTimeManager.Instance.Year;
 
-        foreach (var ev in timelineEvents)
+        // A copy is iterated so a payload can schedule another event.
+        foreach (var ev in new List<TimelineEvent>(timelineEvents))
         {
             // IsTriggered is set after the payload runs, so a payload that throws leaves the event
             // untriggered.

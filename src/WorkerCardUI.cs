@@ -139,9 +139,8 @@ public class WorkerCardUI : MonoBehaviour
         if (worker.shiftDuration == WorkShiftDuration.None)
             worker.shiftStartHour = -1;
 
-        restToggle.isOn = false;
-        // Opening the card always resets the worker to Working and the toggle to off.
-        worker.status = WorkerStatus.Working;
+        // The toggle shows the worker's saved rest state; opening the card changes nothing.
+        restToggle.isOn = worker.status == WorkerStatus.Resting;
 
         SetupDurationDropdown();
         ResetStartHourDropdown();
@@ -358,6 +357,14 @@ public class WorkerCardUI : MonoBehaviour
         {
             worker.EnsureSlots();
 
+            // With no selected cage free at these hours the apply fails before the old cages are
+            // touched, so the diver keeps them.
+            if (!buildingDropdown.GetSelectedBuildings().Any(c => c != null && c.CanAssignShift(worker, worker.shiftStartHour, (int)worker.shiftDuration)))
+            {
+                Debug.LogWarning("⛔ No valid cage assignment completed.");
+                return;
+            }
+
             // Remove this diver from all old cage assignments.
             foreach (var old in new List<Building>(worker.assignedBuildings))
             {
@@ -400,14 +407,6 @@ public class WorkerCardUI : MonoBehaviour
                 assigned++;
             }
 
-            // Old assignments are already removed at this point, so a failed apply leaves the
-            // diver unassigned.
-            if (assigned == 0)
-            {
-                Debug.LogWarning("⛔ No valid cage assignment completed.");
-                return;
-            }
-
             Debug.Log($"✔ Assigned {worker.name} to {assigned} cage(s).");
 
             isDirty = false;
@@ -416,6 +415,13 @@ public class WorkerCardUI : MonoBehaviour
         }
 
         if (b == null) return;
+
+        // An overlap cancels the apply before the old links are touched, so the worker keeps them.
+        if (BuildingSupportsShifts(b) && !b.CanAssignShift(worker, worker.shiftStartHour, (int)worker.shiftDuration))
+        {
+            Debug.LogWarning($"⛔ Overlap detected — canceled.");
+            return;
+        }
 
         // Remove worker from all old assignments/shifts.
         foreach (var old in new List<Building>(worker.assignedBuildings))
@@ -434,17 +440,6 @@ public class WorkerCardUI : MonoBehaviour
 
         if (BuildingSupportsShifts(b))
         {
-            int start = worker.shiftStartHour;
-            int dur = (int)worker.shiftDuration;
-
-            if (!b.CanAssignShift(worker, start, dur))
-            {
-                // Returning here also leaves the worker unassigned, since old links were removed
-                // above.
-                Debug.LogWarning($"⛔ Overlap detected — canceled.");
-                return;
-            }
-
             b.AssignShift(worker);
         }
         else

@@ -229,7 +229,10 @@ public class BuildingTests : FarmTest
         Assert.True(cage.GetComponent<BuildingCapabilities>().autoFeedersInstalled);
         Assert.True(cage.HasItem(ItemKind.Fishnet));
 
+        // A storm takes 40% from a slightly damaged cage; it wrecks only a badly damaged one.
+        cage.GetComponent<BuildingHealth>().healthPercent = 90f;
         Run("click Trigger Storm NOW", "click World/Grid/SmallCage(Clone)");
+        Assert.Equal((50f, false), (cage.GetComponent<BuildingHealth>().healthPercent, cage.GetComponent<BuildingHealth>().destroyed));
         var net = cage.GetItemsOfKind(ItemKind.Fishnet)[0];
         Assert.InRange(net.netHealthPercent, 55f, 80f);
         Assert.Equal($"{net.netHealthPercent:F0}%", Text("Canvas/BuildingPanel/General/FishnetHealth/Text"));
@@ -244,6 +247,8 @@ public class BuildingTests : FarmTest
         Run($"click {items}/AssignedItems/ItemRow(Clone)/UnassignButton");
         Assert.False(cage.GetComponent<BuildingCapabilities>().autoFeedersInstalled);
         Assert.Equal(2, ItemManager.Instance.GetAvailableItems().Count);
+        Run("click Trigger Storm NOW");
+        Assert.True(cage.GetComponent<BuildingHealth>().destroyed);
     }
 
     [Fact]

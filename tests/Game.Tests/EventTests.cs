@@ -253,9 +253,13 @@ public class EventTests : FarmTest
     [Fact]
     public void SpaceSchedulesATimelineEventTenDaysOnAndTheSidePanelJumpsToIt()
     {
+        var time = GameTimeManager.Instance;
+        time.Day = 20;
+        time.Month = 2;
         Run("key Space", "click Canvas/HUD/RightSideButton", "wait 1");
         Assert.Equal(Vector2.zero, ((RectTransform)Host.Find("Canvas/HUD/RightSidePanel").transform).anchoredPosition);
-        Assert.NotNull(TimelineManager.Instance.GetNextEvent());
+        var next = TimelineManager.Instance.GetNextEvent();
+        Assert.Equal((2, 3), (next.Day, next.Month));
 
         var log = new System.IO.StringWriter();
         var console = System.Console.Out;
@@ -263,10 +267,19 @@ public class EventTests : FarmTest
         Run("click Canvas/HUD/RightSidePanel/NextEventButton");
         System.Console.SetOut(console);
         Assert.Single(log.ToString().Split('\n'), line => line == "Delayed Event Triggered!");
-        Assert.Equal(11, GameTimeManager.Instance.Day);
-        Assert.Equal(1, GameTimeManager.Instance.Month);
-        Assert.False(GameTimeManager.Instance.isPaused);
+        Assert.Equal((2, 3), (time.Day, time.Month));
+        Assert.False(time.isPaused);
         Assert.Null(TimelineManager.Instance.GetNextEvent());
+
+        // A payload that schedules another event while the day's events fire lets the rest fire too.
+        int fired = 0;
+        TimelineManager.Instance.ScheduleEvent(new TimelineEvent("Chain", 3, 3, time.Year,
+            () => TimelineManager.Instance.ScheduleEvent(new TimelineEvent("Next", 4, 3, time.Year, () => fired++))));
+        TimelineManager.Instance.ScheduleEvent(new TimelineEvent("Same day", 3, 3, time.Year, () => fired++));
+        time.AdvanceOneDay();
+        Assert.Equal(1, fired);
+        time.AdvanceOneDay();
+        Assert.Equal(2, fired);
     }
 
     [Fact]

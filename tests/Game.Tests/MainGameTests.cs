@@ -216,6 +216,14 @@ public class MainGameTests : GameTest
             Run("click Canvas/LosePopup/BackToLobbyButton");
             Assert.Equal("Lobby_Scene", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
+            float firstGhg = PlayerRunStatsCache.AvgGhgPerRun;
+
+            // A run the player quits to the lobby is posted too, with its emissions.
+            StartGame("Reno", "Corvina");
+            PlayerManager.Instance.AddGHG(40f);
+            ReturnToLobby();
+            ProfileTests.WaitUntil(() => PlayerRunStatsCache.TotalRuns == 2);
+            Assert.Equal((firstGhg + 40f) / 2f, PlayerRunStatsCache.AvgGhgPerRun, 3);
             Assert.Empty(Engine.Errors);
         }
         finally

@@ -78,6 +78,7 @@ public class StaffTests : FarmTest
     {
         Build("Fridge");
         var packaging = Build("PackagingUnit");
+        var other = Build("PackagingUnit");
         var first = Hire(PersonnelType.SimpleWorker);
         var second = Hire(PersonnelType.SimpleWorker);
         var cards = Object.FindObjectsOfType<WorkerCardUI>();
@@ -98,6 +99,26 @@ public class StaffTests : FarmTest
         // Filled again for ten hours, it offers only the starts that end by 22:00.
         cards[1].shiftDurationDropdown.value = 3;
         Assert.Equal(Enumerable.Range(6, 7).Select(h => $"{h:00}:00"), cards[1].shiftStartDropdown.options.Skip(1).Select(o => o.text));
+
+        // Sent to the other unit at 22:00, then back to the first at those hours: refused, the worker stays where they were.
+        cards[1].buildingDropdown.dropdown.value = 2;
+        cards[1].shiftStartDropdown.value = 23;
+        cards[1].applyButton.onClick.Invoke();
+        cards[1].buildingDropdown.dropdown.value = 1;
+        cards[1].applyButton.onClick.Invoke();
+        Assert.Equal(new[] { other }, second.assignedBuildings);
+        Assert.Equal(new[] { second }, other.personnelShifts.Select(s => s.worker));
+
+        // A diver who picks only a cage whose hours are taken keeps the cage they had.
+        Build("SmallCage");
+        var cage = Build("SmallCage");
+        Hire(PersonnelType.Diver);
+        var diver = Hire(PersonnelType.Diver);
+        foreach (var (card, option) in new[] { ($"{Card}[3]", 1), ($"{Card}[4]", 2) })
+            Run($"set {card}/BuildingDropdown {option}", $"set {card}/ShiftPanel/ShiftDuration 3", $"set {card}/ShiftPanel/ShiftStart 7", $"click {card}/ApplyButton");
+        Run($"set {Card}[4]/BuildingDropdown 2", $"set {Card}[4]/BuildingDropdown 1", $"click {Card}[4]/ApplyButton");
+        Assert.Equal(new[] { cage }, diver.assignedBuildings);
+        Assert.Equal(new[] { diver }, cage.personnelShifts.Select(s => s.worker));
         NoErrors();
     }
 
@@ -135,6 +156,13 @@ public class StaffTests : FarmTest
 
         Run("click Canvas/PersonnelPanel/CloseButton", "click World/Grid/Office(Clone)");
         Assert.Equal("95%", Text($"{Panel}/Staff/AssignedStaff/PersonnelEntry(Clone)/MoodLabel"));
+
+        // A rest set on the card holds when a hire makes the cards anew.
+        Run("click Canvas/HUD/PersonnelButton", $"set {Card}/RestToggle true");
+        Hire(PersonnelType.Diver);
+        Assert.True(Host.Find(Card + "/RestToggle").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        time.AdvanceOneDay();
+        Assert.Equal(100f, admin.energy);
         NoErrors();
     }
 
