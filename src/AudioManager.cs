@@ -97,14 +97,14 @@ public class AudioManager : MonoBehaviour
     // ---- Apply Final Volume ----
     private void ApplyVolumes()
     {
-        // Master is applied to the listener and also multiplied into each source, so the effective
-        // level is master squared; master 0.5 with music 1 gives 0.25 audible.
+        // Master is applied once, on the listener, which scales every source; master 0.5 with
+        // music 1 gives 0.5 audible.
         AudioListener.volume = masterVolume;
 
         if (musicSource != null)
-            musicSource.volume = musicVolume * masterVolume;
+            musicSource.volume = musicVolume;
 
         if (ambientSource != null)
-            ambientSource.volume = ambientVolume * masterVolume;
+            ambientSource.volume = ambientVolume;
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One-shot sound effects at sfx times master volume, both read from PlayerPrefs.
+/// One-shot sound effects at the sfx volume (the listener adds the master), both read from PlayerPrefs.
 /// </summary>
 public class FxSoundManager : MonoBehaviour
 {
@@ -80,8 +80,8 @@ public class FxSoundManager : MonoBehaviour
     {
         if (audioSource != null)
         {
-            // Sfx 0.8 with master 0.5 gives source volume 0.4.
-            audioSource.volume = sfxVolume * masterVolume;
+            // The listener applies the master volume, so sfx 0.8 gives source volume 0.8.
+            audioSource.volume = sfxVolume;
         }
     }
 }

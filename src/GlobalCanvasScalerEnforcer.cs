@@ -59,6 +59,14 @@ public class GlobalCanvasScalerEnforcer : MonoBehaviour
     {
         if (instance != null && instance != this)
         {
+            // The running enforcer takes this one's settings, so a scene's configured enforcer
+            // still sets how its canvases scale.
+            instance.referenceResolution = referenceResolution;
+            instance.matchWidthOrHeight = matchWidthOrHeight;
+            instance.adaptiveMatchByAspect = adaptiveMatchByAspect;
+            instance.wideScreenMatch = wideScreenMatch;
+            instance.tallScreenMatch = tallScreenMatch;
+            instance.includeWorldSpaceCanvases = includeWorldSpaceCanvases;
             // Only the component is removed, not its GameObject, so other scripts on that object
             // keep running.
             Destroy(this);

@@ -27,6 +27,12 @@ public class HoleOverlayMaterialController : MonoBehaviour
         img.material = runtimeMat;
     }
 
+    void OnDestroy()
+    {
+        // The per-instance copy goes with its overlay.
+        if (runtimeMat) Destroy(runtimeMat);
+    }
+
     /// <summary>
     /// Runs in LateUpdate so that layout changes made this frame are already applied to the target.
     /// </summary>

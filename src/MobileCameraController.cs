@@ -119,10 +119,15 @@ public class MobileCameraController : MonoBehaviour
         {
             Touch t0 = Input.GetTouch(0);
             Touch t1 = Input.GetTouch(1);
+            // A pinch ends any pan, so a finger left after it does not pan from an old position.
+            isPanning = false;
 
             if (t0.phase == TouchPhase.Began || t1.phase == TouchPhase.Began)
             {
                 uiTouched = IsTouchOnUI(t0.fingerId) || IsTouchOnUI(t1.fingerId);
+                // A finger put down starts a new pinch, with baselines of its own.
+                isZooming = false;
+                isRotating = false;
             }
 
             // One finger starting on UI blocks the whole two-finger gesture.

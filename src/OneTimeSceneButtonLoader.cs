@@ -83,6 +83,10 @@ public class OneTimeSceneButtonLoader : MonoBehaviour
             PlayerPrefs.DeleteKey(scopedPrefsKey);
         }
         PlayerPrefs.Save();
+        if (loadButton != null)
+        {
+            loadButton.interactable = true;
+        }
         RefreshButtonState();
     }
 
@@ -93,8 +97,7 @@ public class OneTimeSceneButtonLoader : MonoBehaviour
             return;
         }
 
-        // The button is only ever disabled here, never enabled again, so after a reset it stays
-        // locked until this object is recreated.
+        // The button is only disabled here; ResetForTesting enables it again.
         if (disableButtonIfAlreadyUsed && HasLoadedBefore())
         {
             loadButton.interactable = false;

@@ -92,6 +92,9 @@ public class ResetToInitialPositionButton : MonoBehaviour
         UnityEngine.AI.NavMeshAgent navMeshAgent = moveTarget.GetComponent<UnityEngine.AI.NavMeshAgent>();
         CameraMovementBoundsLimiter boundsLimiter = moveTarget.GetComponent<CameraMovementBoundsLimiter>();
         bool limiterWasEnabled = false;
+        // Only what this call turns off is turned back on, as with the limiter below.
+        bool controllerWasEnabled = characterController != null && characterController.enabled;
+        bool agentWasEnabled = navMeshAgent != null && navMeshAgent.enabled;
 
         if (characterController != null)
         {
@@ -153,12 +156,12 @@ public class ResetToInitialPositionButton : MonoBehaviour
             SyncKnownPositionTargets(moveTarget, worldPosition);
         }
 
-        if (characterController != null)
+        if (controllerWasEnabled)
         {
             characterController.enabled = true;
         }
 
-        if (navMeshAgent != null)
+        if (agentWasEnabled)
         {
             navMeshAgent.enabled = true;
             // Warp keeps the agent's internal position in step with the moved transform, otherwise

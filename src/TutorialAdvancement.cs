@@ -15,6 +15,7 @@ public class TutorialAdvancement : MonoBehaviour
     public bool hasPackage = false;
     public bool hasOpenCage = false;
     public bool harvestTutorialShown = false;
+    public bool upgradeTutorialShown = false;
     public bool TutorialIsON = true;
 
     public HSVTutorialManager tutorialManager;
@@ -45,6 +46,8 @@ public class TutorialAdvancement : MonoBehaviour
 
     public void HasStorage()
     {
+        if (!TutorialIsON) return;
+
         // Without a tutorial manager the flag stays unset, so the step can be reported again
         // later.
         if (tutorialManager != null)
@@ -58,6 +61,8 @@ public class TutorialAdvancement : MonoBehaviour
 
     public void HasCage()
     {
+        if (!TutorialIsON) return;
+
         if (tutorialManager != null)
         {
             tutorialManager.StopStage();
@@ -68,6 +73,8 @@ public class TutorialAdvancement : MonoBehaviour
 
     public void HasPackage()
     {
+        if (!TutorialIsON) return;
+
         if (tutorialManager != null)
         {
             tutorialManager.StopStage();
@@ -92,11 +99,13 @@ public class TutorialAdvancement : MonoBehaviour
 
     /// <summary>
     /// Advances only when storage, fridge and office all reach level 2; any one short leaves the
-    /// flags unchanged, so this can be called after every upgrade.
+    /// flags unchanged, so this can be called after every upgrade. upgradeTutorialShown keeps the
+    /// stage from replaying on later upgrades.
     /// </summary>
     public void CheckUpgrades()
     {
         if (!TutorialIsON) return;
+        if (upgradeTutorialShown) return;
 
         bool storageReady = HasBuildingAtLeastLevel(BuildingCategory.Storage, 2);
         bool fridgeReady = HasBuildingAtLeastLevel(BuildingCategory.Fridge, 2);
@@ -107,6 +116,7 @@ public class TutorialAdvancement : MonoBehaviour
             hasStorage = true;
             hasFridge = true;
             hasOffice = true;
+            upgradeTutorialShown = true;
             Debug.Log("All core buildings upgraded to Level 2");
 
             tutorialManager.StopStage();
@@ -135,6 +145,8 @@ public class TutorialAdvancement : MonoBehaviour
     /// </summary>
     public void CheckFridgeAndOffice()
     {
+        if (!TutorialIsON) return;
+
         if (hasFridge && hasOffice)
         {
             Debug.Log("test1");

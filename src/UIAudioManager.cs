@@ -79,7 +79,8 @@ public class UIAudioManager : MonoBehaviour
 
     private void ApplyVolume()
     {
+        // The listener applies the master volume to every source.
         if (audioSource != null)
-            audioSource.volume = sfxVolume * masterVolume;
+            audioSource.volume = sfxVolume;
     }
 }

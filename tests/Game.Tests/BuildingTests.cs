@@ -374,6 +374,24 @@ public class BuildingTests : FarmTest
     public void TwoPinchesInARowEachZoomByTheirOwnDistance()
     {
         Run("drag 400 500 300 500 600 500 700 500", "drag 400 500 300 500 600 500 700 500");
-        Assert.Equal(20f, Host.Find("World/Main Camera").GetComponent<Camera>().fieldOfView, 3);
+        var camera = Host.Find("World/Main Camera");
+        Assert.Equal(20f, camera.GetComponent<Camera>().fieldOfView, 3);
+
+        // A pinch that loses a finger: the one left neither pans from where it began, nor does a finger
+        // put back zoom from the old spread.
+        Touches((TouchPhase.Began, 100f, 0f));
+        Touches((TouchPhase.Moved, 100f, 0f), (TouchPhase.Began, 600f, 0f));
+        Touches((TouchPhase.Moved, 300f, 0f), (TouchPhase.Moved, 600f, 0f));
+        var position = camera.transform.position;
+        Touches((TouchPhase.Moved, 300f, 0f));
+        Assert.Equal(position, camera.transform.position);
+        Touches((TouchPhase.Moved, 300f, 0f), (TouchPhase.Began, 900f, 0f));
+        Assert.Equal(40f, camera.GetComponent<Camera>().fieldOfView, 3);
+    }
+
+    static void Touches(params (TouchPhase phase, float x, float y)[] fingers)
+    {
+        Engine.SetTouches(fingers.Select((f, i) => new Touch { fingerId = i, phase = f.phase, position = new Vector2(f.x, f.y) }).ToArray());
+        Run("wait 0.01");
     }
 }

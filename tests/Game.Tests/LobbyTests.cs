@@ -138,17 +138,19 @@ public class LobbyTests : GameTest
             "set Canvas/Settings/Music 0.4", "set Canvas/Settings/Ambient 0.2", "set Canvas/Settings/Effects 0.8",
             "set Canvas/Settings/Prompts false"));
 
-        Assert.Equal(0.2f, AudioManager.Instance.musicSource.volume, 4);
-        Assert.Equal(0.1f, AudioManager.Instance.ambientSource.volume, 4);
-        Assert.Equal(0.4f, UIAudioManager.Instance.audioSource.volume, 4);
-        Assert.Equal(0.4f, FxSoundManager.Instance.GetComponent<AudioSource>().volume, 4);
+        // The master volume is the listener's alone; each source holds its own channel's volume.
+        Assert.Equal(0.5f, AudioListener.volume, 4);
+        Assert.Equal(0.4f, AudioManager.Instance.musicSource.volume, 4);
+        Assert.Equal(0.2f, AudioManager.Instance.ambientSource.volume, 4);
+        Assert.Equal(0.8f, UIAudioManager.Instance.audioSource.volume, 4);
+        Assert.Equal(0.8f, FxSoundManager.Instance.GetComponent<AudioSource>().volume, 4);
         Assert.Equal(0.5f, PlayerPrefs.GetFloat("MasterVolume"));
         Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume"));
         Assert.Equal(0.2f, PlayerPrefs.GetFloat("AmbientVolume"));
         Assert.Equal(0, PlayerPrefs.GetInt("PromptsEnabled"));
 
         ReloadLobby();
-        Assert.Equal(0.4f, FxSoundManager.Instance.GetComponent<AudioSource>().volume, 4);
+        Assert.Equal(0.8f, FxSoundManager.Instance.GetComponent<AudioSource>().volume, 4);
     }
 
     [Fact]

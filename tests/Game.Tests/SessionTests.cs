@@ -15,4 +15,15 @@ public class SessionTests : GameTest
         Assert.Same(session, GameSession.Instance);
         Assert.Single(Object.FindObjectsOfType<GameSession>(true));
     }
+
+    [Fact]
+    public void AConfiguredEnforcerInASceneSetsHowEveryCanvasScales()
+    {
+        var prefab = Engine.CreatePrefab("Enforcer");
+        prefab.AddComponent<GlobalCanvasScalerEnforcer>().referenceResolution = new Vector2(1280f, 720f);
+        Object.Instantiate(prefab);
+        SceneManager.LoadScene("Lobby_Scene");
+        Run("wait 0.1");
+        Assert.Equal(new Vector2(1280f, 720f), Host.Find("Canvas").GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution);
+    }
 }
