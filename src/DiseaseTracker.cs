@@ -259,7 +259,7 @@ public class DiseaseTracker : MonoBehaviour
         }
 
         // Optional severity escalation
-        if (diseaseDays > 6)
+        if (diseaseDays > 6 && severity == DiseaseSeverity.Mild)
             severity = DiseaseSeverity.Moderate;
 
         if (diseaseDays > 10)

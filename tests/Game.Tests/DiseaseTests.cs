@@ -64,6 +64,10 @@ public class DiseaseTests : FarmTest
         Days(1);
         Assert.Equal(DiseaseSeverity.Severe, tracker.severity);
         Assert.InRange(pack.lastDiseaseDeaths, 1, pack.GetAliveFishCount() / 20);
+        // From then on a Severe day kills 3 % of the pack, not a Moderate day's 1 %.
+        int alive = pack.GetAliveFishCount();
+        Days(1);
+        Assert.True(pack.lastDiseaseDeaths > alive / 50);
         NoErrors();
     }
 
