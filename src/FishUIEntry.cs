@@ -262,7 +262,13 @@ public class FishUIEntry : MonoBehaviour
             }
         }
 
+        // ...or from its RAS tank
+        RASSubCage rasCage = fish.currentBuilding != null ? fish.currentBuilding.FindSubCageForFish(fish) : null;
+        if (rasCage != null)
+            rasCage.assignedFish = null;
+
         fish.fishState = FishState.InFridge_PrePackaging;
+        fish.MarkInRAS(false);
         fish.ResetPostHarvestSpoilage();
 
         fish.currentBuilding = fridge;

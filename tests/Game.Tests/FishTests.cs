@@ -100,9 +100,14 @@ public class FishTests : FarmTest
         Assert.True(first.inRAS && second.inRAS);
         Assert.Empty(BuildingManager.Instance.GetStorageBuildings()[0].storedFish);
         Assert.Equal($"x{second.GetAliveFishCount():N0}", Text(FishList + "/FishCard(Clone)/Count"));
+        first.harvestThresholdKg = first.GetAverageWeight();
         Run($"click {Panel}/RASNav/PrevButton");
         Assert.StartsWith("Tank 1/6", Text($"{Panel}/RASNav/Index"));
         Assert.Equal($"x{first.GetAliveFishCount():N0}", Text(FishList + "/FishCard(Clone)/Count"));
+
+        // A harvested pack leaves its tank for the fridge.
+        Run($"click {FishList}/FishCard(Clone)/HarvestButton");
+        Assert.Equal((FishState.InFridge_PrePackaging, null, false), (first.fishState, ras.rasSubCages[0].assignedFish, first.inRAS));
         NoErrors();
     }
 
