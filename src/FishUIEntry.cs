@@ -176,6 +176,14 @@ public class FishUIEntry : MonoBehaviour
     {
         if (fish == null) return;
 
+        // Find a storage FIRST, so the pack does not leave its cage with nowhere to go
+        Building storage = BuildingManager.Instance.FindAvailableBuilding(BuildingCategory.Storage);
+        if (storage == null)
+        {
+            Debug.LogWarning("⚠ No storage available!");
+            return;
+        }
+
         // Remove the fish from any cage
         foreach (Building cage in BuildingManager.Instance.GetCageBuildings())
         {
@@ -206,7 +214,6 @@ public class FishUIEntry : MonoBehaviour
         fish.MarkInRAS(false);
         fish.ResetPostHarvestSpoilage();
 
-        Building storage = BuildingManager.Instance.FindAvailableBuilding(BuildingCategory.Storage);
         if (storage != null)
         {
             // Checked so a pack that is already stored is not added twice.
@@ -214,10 +221,6 @@ public class FishUIEntry : MonoBehaviour
                 storage.storedFish.Add(fish);
 
             fish.currentBuilding = storage;
-        }
-        else
-        {
-            Debug.LogWarning("⚠ No storage available!");
         }
 
 

@@ -80,6 +80,22 @@ public class FishTests : FarmTest
     }
 
     [Fact]
+    public void APackTakenOutOfItsCageGoesToAStorageAndStaysInTheCageWithoutOne()
+    {
+        var pack = InCage(20000);
+        var cage = pack.currentBuilding;
+        BuildingManager.Instance.RemoveBuilding(BuildingManager.Instance.GetStorageBuildings()[0]);
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/RemoveButton");
+        Assert.Equal((FishState.InCage, pack), (pack.fishState, cage.assignedFish));
+
+        var storage = Build("Storage");
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/RemoveButton");
+        Assert.Equal((FishState.InStorage, null, storage), (pack.fishState, cage.assignedFish, pack.currentBuilding));
+        Assert.Same(pack, storage.storedFish.Single());
+        NoErrors();
+    }
+
+    [Fact]
     public void AFullRASTakesAPackPerTankAndItsButtonsStepThroughTheTanks()
     {
         var ras = Ras();
