@@ -652,9 +652,11 @@ public void OnCheckCageWaterTemperaturePressed()
             return;
         }
 
-        // The state is set to InCage before the RAS component check. A pack turned away by that
-        // check has already had its state changed.
-        fish.fishState = FishState.InCage;
+        if (building.buildingType == BuildingCategory.Cage && building.assignedFish != null)
+        {
+            PromptsManager.Instance.CreateNewPrompt($"{building.buildingName} already has fish assigned.");
+            return;
+        }
 
         if (building.buildingType == BuildingCategory.RAS && !building.HasAllRASItems())
         {
@@ -699,6 +701,10 @@ public void OnCheckCageWaterTemperaturePressed()
             fish.MarkInRAS(false);
             fish.currentBuilding = building;
         }
+
+        // The state is set to InCage only once the pack has passed the checks above, so a pack
+        // turned away stays in storage.
+        fish.fishState = FishState.InCage;
 
         // Quitar del storage
         foreach (var b in BuildingManager.Instance.GetStorageBuildings())
