@@ -1156,11 +1156,11 @@ public void OnCheckCageWaterTemperaturePressed()
         tapMenuManager.DeactivateAllPanels();     // Desactiva Panel1..7
         tapMenuManager.DeactivateAlButtons();     // Apaga visual de botones
         // The generator hub is looked for on the building itself, then on its children including
-        // inactive ones, then on its parents. The ?? chain stops at the first hit.
-        GeneratorHub genHub =
-            building.GetComponent<GeneratorHub>() ??
-            building.GetComponentInChildren<GeneratorHub>(true) ??
-            building.GetComponentInParent<GeneratorHub>();
+        // inactive ones, then on its parents. The == null checks stop at the first hit (?? would
+        // not see the engine's fake null for a missing component).
+        GeneratorHub genHub = building.GetComponent<GeneratorHub>();
+        if (genHub == null) genHub = building.GetComponentInChildren<GeneratorHub>(true);
+        if (genHub == null) genHub = building.GetComponentInParent<GeneratorHub>();
         if (genHub != null)
         {
             // Generators should not show the generic building actions UI.
