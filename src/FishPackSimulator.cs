@@ -798,6 +798,8 @@ public class FishPackSimulator : MonoBehaviour, ISimulatable
         newPack.fishState = fishState;
         newPack.inRAS = inRAS;
         newPack.daysInStorage = daysInStorage;
+        newPack.daysSinceFridgeEntry = daysSinceFridgeEntry;
+        newPack.isSpoiled = isSpoiled;
         newPack.currentBuilding = currentBuilding;
         return newPack;
     }
