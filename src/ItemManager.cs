@@ -211,6 +211,7 @@ public class ItemManager : MonoBehaviour
             item.assignedBuilding.assignedItems.Remove(item);
         }
 
+        ItemEffects.OnUnassign(item, item.assignedBuilding);
         item.assignedBuilding = null;
         return allItems.Remove(item);
     }
