@@ -41,10 +41,12 @@ public class DiseaseTracker : MonoBehaviour
     private int recoveredFeedingDays;
     /// <summary>
     /// While this is true the disease is frozen: there are no daily effects and no progression
-    /// until the treatment countdown ends.
+    /// until the treatment countdown ends. Serialized, so a pack split off a treated one (Instantiate
+    /// copies serialized fields) keeps the treatment and the cage it began in.
     /// </summary>
-    private bool underTreatment = false;
-    private int treatmentDaysRemaining = 0;
+    [SerializeField] private bool underTreatment = false;
+    [SerializeField] private int treatmentDaysRemaining = 0;
+    [SerializeField] private Building treatedCage;
 
     private FishPackSimulator fish;
 
@@ -79,11 +81,13 @@ public class DiseaseTracker : MonoBehaviour
 
             if (activeDisease != DiseaseType.None || underTreatment)
             {
-                underTreatment = false;
                 treatmentDaysRemaining = 0;
-                // Curing here does not release the tarpaulin or remove the report. That cleanup
-                // happens only in FinishTreatment.
-                Cure();
+                // A treatment ends through FinishTreatment, which also releases the tarpaulin and
+                // removes the report.
+                if (underTreatment)
+                    FinishTreatment();
+                else
+                    Cure();
             }
 
             return;
@@ -293,6 +297,7 @@ public class DiseaseTracker : MonoBehaviour
 
         underTreatment = true;
         treatmentDaysRemaining = days;
+        treatedCage = fish.currentBuilding;
 
         Debug.Log("🧪 Treatment started");
     }
@@ -317,12 +322,12 @@ public class DiseaseTracker : MonoBehaviour
         // ------------------------------------------------------------
         // CLEANUP: release tarpaulin + remove diagnosis report
         // ------------------------------------------------------------
-        if (fish.currentBuilding != null)
+        if (treatedCage != null)
         {
-            // Releases the tarpaulin for the cage the group is in now. If the group moved during
-            // treatment, this is a different cage from the one that reserved it.
-            TreatmentInventory.Instance?.ReleaseTarpaulin(fish.currentBuilding);
-            DiagnosisReportCardUI.RemoveReportForCage(fish.currentBuilding);
+            // Releases the tarpaulin for the cage the treatment began in, even if the group has
+            // moved since.
+            TreatmentInventory.Instance?.ReleaseTarpaulin(treatedCage);
+            DiagnosisReportCardUI.RemoveReportForCage(treatedCage);
         }
 
         Debug.Log("✅ Treatment finished");

@@ -195,6 +195,33 @@ public class DiseaseTests : FarmTest
     }
 
     [Fact]
+    public void APackMovedIntoARASDuringItsTreatmentEndsItThereAndFreesTheCagesTarpaulin()
+    {
+        var pack = InCage(20000);
+        var cage = pack.currentBuilding;
+        Lab();
+        Days(3);
+        Diagnose();
+        PlayerManager.Instance.currentMoney = 500000;
+        BuyTreatment("TarpaulinButton");
+        BuyTreatment("HydrogenPeroxideButton", 1);
+        Run("click World/Grid/Laboratory(Clone)", $"click {Report}/ApplyTreatmentButton");
+        Build("Fridge");
+        foreach (var name in new[] { "Storage", "Fridge" }) Run($"click World/Grid/{name}(Clone)", $"click {Panel}/UpgradeButton");
+        var ras = Build("RAS");
+        BuyItems("RAS_DrumFilter", "RAS_BeadFilter", "RAS_MBBR", "RAS_Ozone", "RAS_OxygenSystem");
+        Install("RAS", 5);
+
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/RemoveButton", "click World/Grid/RAS(Clone)");
+        AddFish(pack.GetAliveFishCount());
+        Days(1);
+        Assert.Equal(DiseaseType.None, ras.rasSubCages[0].assignedFish.diseaseTracker.activeDisease);
+        Assert.False(TreatmentInventory.Instance.IsTarpaulinBusy(cage));
+        Assert.Null(Host.Find(Report));
+        NoErrors();
+    }
+
+    [Fact]
     public void ATreatmentWithoutStockCannotBeApplied()
     {
         var pack = InCage(20000);
