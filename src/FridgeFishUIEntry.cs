@@ -67,18 +67,18 @@ public class FridgeFishUIEntry : MonoBehaviour, ISimulatable
         {
             // Only pre-packaging fish can be packaged; fish that were already packaged can only be
             // sold, and any other state hides both actions.
-            packageButton.SetActive(true);
+            if (packageButton != null) packageButton.SetActive(true);
             sellButton.SetActive(true);
             UpdatePackageButtonState();
         }
         else if (fish.fishState == FishState.InFridge_PostPackaging)
         {
-            packageButton.SetActive(false);
+            if (packageButton != null) packageButton.SetActive(false);
             sellButton.SetActive(true);
         }
         else
         {
-            packageButton.SetActive(false);
+            if (packageButton != null) packageButton.SetActive(false);
             sellButton.SetActive(false);
         }
     }
