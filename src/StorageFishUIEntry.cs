@@ -76,6 +76,12 @@ public class StorageFishUIEntry : MonoBehaviour, ISimulatable
         UpdateSpoilageUI(false);
     }
 
+    private void OnDestroy()
+    {
+        if (GameTimeManager.Instance != null)
+            GameTimeManager.Instance.UnregisterSimulatable(this);
+    }
+
     private void UpdateSpoilageUI(bool forceInstant)
     {
         if (!initialized || fish == null || this == null || alreadyWasted) return;
