@@ -108,6 +108,9 @@ public class FishPickerPopup : MonoBehaviour
             {
                 fishImage.sprite = o.sprite;
                 fishImage.preserveAspect = true;
+                // A fade cut short by closing the popup leaves the image faded; show it in full.
+                var cg = fishImage.GetComponent<CanvasGroup>();
+                if (cg) cg.alpha = 1f;
             }
         }
     }
