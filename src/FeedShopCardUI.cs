@@ -51,6 +51,12 @@ public class FeedShopCardUI : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        // A card first activated after the panel opened had no data for the controller's refresh.
+        if (global != null) RefreshPriceDisplay(global.GetSelectedAmount());
+    }
+
     /// <summary>Called by FeedShopGlobalController on enable to wire the reference.</summary>
     public void SetGlobalController(FeedShopGlobalController controller)
     {
