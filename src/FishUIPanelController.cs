@@ -652,9 +652,11 @@ public void OnCheckCageWaterTemperaturePressed()
             return;
         }
 
-        // The state is set to InCage before the RAS component check. A pack turned away by that
-        // check has already had its state changed.
-        fish.fishState = FishState.InCage;
+        if (building.buildingType == BuildingCategory.Cage && building.assignedFish != null)
+        {
+            PromptsManager.Instance.CreateNewPrompt($"{building.buildingName} already has fish assigned.");
+            return;
+        }
 
         if (building.buildingType == BuildingCategory.RAS && !building.HasAllRASItems())
         {
@@ -699,6 +701,10 @@ public void OnCheckCageWaterTemperaturePressed()
             fish.MarkInRAS(false);
             fish.currentBuilding = building;
         }
+
+        // The state is set to InCage only once the pack has passed the checks above, so a pack
+        // turned away stays in storage.
+        fish.fishState = FishState.InCage;
 
         // Quitar del storage
         foreach (var b in BuildingManager.Instance.GetStorageBuildings())
@@ -1150,11 +1156,11 @@ public void OnCheckCageWaterTemperaturePressed()
         tapMenuManager.DeactivateAllPanels();     // Desactiva Panel1..7
         tapMenuManager.DeactivateAlButtons();     // Apaga visual de botones
         // The generator hub is looked for on the building itself, then on its children including
-        // inactive ones, then on its parents. The ?? chain stops at the first hit.
-        GeneratorHub genHub =
-            building.GetComponent<GeneratorHub>() ??
-            building.GetComponentInChildren<GeneratorHub>(true) ??
-            building.GetComponentInParent<GeneratorHub>();
+        // inactive ones, then on its parents. The == null checks stop at the first hit (?? would
+        // not see the engine's fake null for a missing component).
+        GeneratorHub genHub = building.GetComponent<GeneratorHub>();
+        if (genHub == null) genHub = building.GetComponentInChildren<GeneratorHub>(true);
+        if (genHub == null) genHub = building.GetComponentInParent<GeneratorHub>();
         if (genHub != null)
         {
             // Generators should not show the generic building actions UI.

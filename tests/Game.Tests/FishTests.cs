@@ -80,6 +80,22 @@ public class FishTests : FarmTest
     }
 
     [Fact]
+    public void APackTakenOutOfItsCageGoesToAStorageAndStaysInTheCageWithoutOne()
+    {
+        var pack = InCage(20000);
+        var cage = pack.currentBuilding;
+        BuildingManager.Instance.RemoveBuilding(BuildingManager.Instance.GetStorageBuildings()[0]);
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/RemoveButton");
+        Assert.Equal((FishState.InCage, pack), (pack.fishState, cage.assignedFish));
+
+        var storage = Build("Storage");
+        Run("click World/Grid/SmallCage(Clone)", $"click {FishList}/FishCard(Clone)/RemoveButton");
+        Assert.Equal((FishState.InStorage, null, storage), (pack.fishState, cage.assignedFish, pack.currentBuilding));
+        Assert.Same(pack, storage.storedFish.Single());
+        NoErrors();
+    }
+
+    [Fact]
     public void AFullRASTakesAPackPerTankAndItsButtonsStepThroughTheTanks()
     {
         var ras = Ras();
@@ -100,9 +116,14 @@ public class FishTests : FarmTest
         Assert.True(first.inRAS && second.inRAS);
         Assert.Empty(BuildingManager.Instance.GetStorageBuildings()[0].storedFish);
         Assert.Equal($"x{second.GetAliveFishCount():N0}", Text(FishList + "/FishCard(Clone)/Count"));
+        first.harvestThresholdKg = first.GetAverageWeight();
         Run($"click {Panel}/RASNav/PrevButton");
         Assert.StartsWith("Tank 1/6", Text($"{Panel}/RASNav/Index"));
         Assert.Equal($"x{first.GetAliveFishCount():N0}", Text(FishList + "/FishCard(Clone)/Count"));
+
+        // A harvested pack leaves its tank for the fridge.
+        Run($"click {FishList}/FishCard(Clone)/HarvestButton");
+        Assert.Equal((FishState.InFridge_PrePackaging, null, false), (first.fishState, ras.rasSubCages[0].assignedFish, first.inRAS));
         NoErrors();
     }
 
