@@ -214,14 +214,11 @@ public class FishUIEntry : MonoBehaviour
         fish.MarkInRAS(false);
         fish.ResetPostHarvestSpoilage();
 
-        if (storage != null)
-        {
-            // Checked so a pack that is already stored is not added twice.
-            if (!storage.storedFish.Contains(fish))
-                storage.storedFish.Add(fish);
+        // Checked so a pack that is already stored is not added twice.
+        if (!storage.storedFish.Contains(fish))
+            storage.storedFish.Add(fish);
 
-            fish.currentBuilding = storage;
-        }
+        fish.currentBuilding = storage;
 
 
         // Refresh the UI panels
