@@ -31,7 +31,7 @@ public class Building : MonoBehaviour
     public CageSize cageSize;
 
     [Header("❄️ Fridge Capacity (kg)")]
-    public float maxFridgeCapacityKg = 720000; // 720,000 kg
+    public float maxFridgeCapacityKg = FridgeCapacityLevel1Kg; // 720,000 kg
 
     [Header("📦 Packaging Capacity")]
     public int fishPerDayCapacity = 5000;
@@ -45,7 +45,7 @@ public class Building : MonoBehaviour
     [Header("🖼️ Visuals")]
     public Sprite buildingIcon;
 
-    // ========= ITEMS ========= // 🆕
+    // ========= ITEMS =========
     [Header("🧺 Items")]
     public List<ItemData> assignedItems = new List<ItemData>();
 
@@ -438,7 +438,7 @@ public class Building : MonoBehaviour
 
         // Example: 12,000 fish at 5,000 per day with multiplier 1 gives 2.4, rounded up to 3 days;
         // the minimum is always 1 day.
-        float processingDays = (float)fish.GetAliveFishCount() / (float)fishPerDayCapacity;
+        float processingDays = (float)fish.GetAliveFishCount() / fishPerDayCapacity;
         float multiplier = RewardBonusCalculator.GetProductionTimeMultiplier();
         int days = Mathf.CeilToInt(processingDays * multiplier);
         return Mathf.Max(1, days);
@@ -596,7 +596,7 @@ public class Building : MonoBehaviour
         public int endHour;
 
         // Check if the staff time slots overlap
-        public bool Overlaps(int s, int e)
+        public bool Overlaps(int otherStart, int otherEnd)
         {
             // 简单重叠判定
             bool OverlapSimple(int x1, int x2, int y1, int y2)
@@ -604,42 +604,40 @@ public class Building : MonoBehaviour
                 return (x2 > y1) && (x1 < y2);
             }
 
-            int ws = this.startHour;
-            int we = this.endHour;   // 可能 > 24
-            int as_ = s;
-            int ae = e;     // 可能 > 24
+            int slotStart = this.startHour;
+            int slotEnd = this.endHour;   // 可能 > 24
 
             // An end of exactly 24 counts as not wrapping.
-            bool wWraps = (we > 24);
-            bool aWraps = (ae > 24);
+            bool slotWraps = (slotEnd > 24);
+            bool otherWraps = (otherEnd > 24);
 
             // 取 0–23 小时版本
-            int weMod = we % 24;
-            int aeMod = ae % 24;
+            int slotEndMod = slotEnd % 24;
+            int otherEndMod = otherEnd % 24;
 
             // 1) 都不跨 24 小时：直接简单区间
-            if (!wWraps && !aWraps)
+            if (!slotWraps && !otherWraps)
             {
-                return OverlapSimple(ws, we, as_, ae);
+                return OverlapSimple(slotStart, slotEnd, otherStart, otherEnd);
             }
 
-            // 2) this 跨天：拆成 [ws,24) + [0,weMod)
-            if (wWraps)
+            // 2) this 跨天：拆成 [slotStart,24) + [0,slotEndMod)
+            if (slotWraps)
             {
-                // 第一段： [ws, 24)
-                if (OverlapSimple(ws, 24, as_, ae)) return true;
-                // 第二段： [0, weMod)
-                if (OverlapSimple(0, weMod, as_, ae)) return true;
+                // 第一段： [slotStart, 24)
+                if (OverlapSimple(slotStart, 24, otherStart, otherEnd)) return true;
+                // 第二段： [0, slotEndMod)
+                if (OverlapSimple(0, slotEndMod, otherStart, otherEnd)) return true;
                 return false;
             }
 
             // 3) other 跨天：对称处理
-            if (aWraps)
+            if (otherWraps)
             {
-                // 第一段： [as_, 24)
-                if (OverlapSimple(as_, 24, ws, we)) return true;
-                // 第二段： [0, aeMod)
-                if (OverlapSimple(0, aeMod, ws, we)) return true;
+                // 第一段： [otherStart, 24)
+                if (OverlapSimple(otherStart, 24, slotStart, slotEnd)) return true;
+                // 第二段： [0, otherEndMod)
+                if (OverlapSimple(0, otherEndMod, slotStart, slotEnd)) return true;
                 return false;
             }
 
