@@ -54,7 +54,7 @@ public class Bill
 
         if (stage == BillStage.Normal)
         {
-            return Mathf.Clamp01(lateDays / (float)90);
+            return Mathf.Clamp01(lateDays / 90f);
         }
 
         if (stage == BillStage.Increased)

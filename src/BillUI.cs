@@ -103,8 +103,8 @@ public class BillUI : MonoBehaviour
 
                 case BillStage.Increased:
                     // Counted from the original dueDay, 365 days in total.
-                    int daysTo16Months = (365) - lateDays;
-                    timeLeftLabel.text = $"{daysTo16Months} days until Final Warning";
+                    int daysToFinalWarning = 365 - lateDays;
+                    timeLeftLabel.text = $"{daysToFinalWarning} days until Final Warning";
                     break;
 
                 case BillStage.FinalWarning:
