@@ -383,14 +383,14 @@ public class ScoreboardSystem : MonoBehaviour, ISimulatable
         if (count == 0) return;
 
         float avgMood = moodSum / count;
-        float moodLoss01 = Mathf.Clamp(100f - avgMood, 0f, 100f);
+        float moodLoss = Mathf.Clamp(100f - avgMood, 0f, 100f);
         // One step per 5 points of average mood below 100, each taking 1%. Example: average mood
         // 83 gives 3 steps, so points drop by 3%.
-        int fivestarSteps = Mathf.FloorToInt(moodLoss01 / 5f);
-        float mult = fivestarSteps * 0.01f;
-        if (mult <= 0f) return;
+        int fivePointSteps = Mathf.FloorToInt(moodLoss / 5f);
+        float lossFraction = fivePointSteps * 0.01f;
+        if (lossFraction <= 0f) return;
 
-        currentPoints *= Mathf.Max(0f, 1f - mult);
+        currentPoints *= Mathf.Max(0f, 1f - lossFraction);
     }
 
     private void ApplyLateBillsPenalty()
