@@ -426,8 +426,8 @@ public class RandomEventManager : MonoBehaviour
                 // Light prompt every ~3 days to keep pressure
                 if (today % 3 == 0)
                 {
-                    string mitig = (predScale < 1f) ? "Ongoing predator pressure at " + cage.buildingName + ", reduced by your deterrents. Repair the net." : "Ongoing predator pressure at " + cage.buildingName + ". Repair the net to stop losses.";
-                    PromptsManager.Instance.CreateNewPrompt(mitig);
+                    string pressureMessage = (predScale < 1f) ? "Ongoing predator pressure at " + cage.buildingName + ", reduced by your deterrents. Repair the net." : "Ongoing predator pressure at " + cage.buildingName + ". Repair the net to stop losses.";
+                    PromptsManager.Instance.CreateNewPrompt(pressureMessage);
                 }
             }
         }
