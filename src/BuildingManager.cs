@@ -131,7 +131,7 @@ public class BuildingManager : MonoBehaviour, ISimulatable
 
         // Numbers follow build index, not list order, so names stay stable when the list is
         // reshuffled. Indices 3, 7, 9 become "Name 1", "Name 2", "Name 3".
-        group.Sort((a, bB) => a.buildIndex.CompareTo(bB.buildIndex));
+        group.Sort((a, b) => a.buildIndex.CompareTo(b.buildIndex));
 
         if (group.Count == 1)
         {
