@@ -1306,7 +1306,7 @@ public class MainGameSaveSystem : MonoBehaviour
 
                     // Stores the list index with each sub-cage, because null sub-cages are skipped
                     // and the saved list can be shorter.
-                    RasSubCageSaveData ss = new RasSubCageSaveData
+                    RasSubCageSaveData subData = new RasSubCageSaveData
                     {
                         index = i,
                         assignedPersonnelId = GetPersonnelId(sub.assignedPersonnel)
@@ -1314,14 +1314,14 @@ public class MainGameSaveSystem : MonoBehaviour
 
                     if (sub.feedAssignment != null && sub.feedAssignment.feedReference != null)
                     {
-                        ss.feed = new FeedAssignmentSaveData
+                        subData.feed = new FeedAssignmentSaveData
                         {
                             feedName = sub.feedAssignment.feedReference.feedName,
                             dailyFeedAmount = sub.feedAssignment.dailyFeedAmount
                         };
                     }
 
-                    data.rasSubCages.Add(ss);
+                    data.rasSubCages.Add(subData);
                 }
             }
 
@@ -1522,12 +1522,12 @@ public class MainGameSaveSystem : MonoBehaviour
                         continue;
                     }
 
-                    if (savedSub.assignedPersonnelId >= 0 && personnelById.TryGetValue(savedSub.assignedPersonnelId, out PersonnelData person2) && person2 != null)
+                    if (savedSub.assignedPersonnelId >= 0 && personnelById.TryGetValue(savedSub.assignedPersonnelId, out PersonnelData subPerson) && subPerson != null)
                     {
-                        sub.assignedPersonnel = person2;
-                        if (!person2.assignedBuildings.Contains(building))
+                        sub.assignedPersonnel = subPerson;
+                        if (!subPerson.assignedBuildings.Contains(building))
                         {
-                            person2.assignedBuildings.Add(building);
+                            subPerson.assignedBuildings.Add(building);
                         }
                     }
 
