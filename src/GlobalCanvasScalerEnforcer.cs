@@ -165,7 +165,7 @@ public class GlobalCanvasScalerEnforcer : MonoBehaviour
 
         // Max(1, ...) guards against a zero height. Example: 2400x1080 gives 2.22, which is above
         // 1920/1080 = 1.78, so wideScreenMatch is used.
-        float currentAspect = Screen.width / Mathf.Max(1f, (float)Screen.height);
+        float currentAspect = Screen.width / Mathf.Max(1f, Screen.height);
         float referenceAspect = referenceResolution.x / Mathf.Max(1f, referenceResolution.y);
 
         // An aspect equal to the reference counts as wide.

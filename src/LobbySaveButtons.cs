@@ -127,8 +127,7 @@ public class LobbySaveButtons : MonoBehaviour
 
     private GameSession EnsureSession()
     {
-        GameSession session = GameSession.GetOrCreate();
-        return session;
+        return GameSession.GetOrCreate();
     }
 
     [Serializable]
