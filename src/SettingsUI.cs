@@ -417,10 +417,10 @@ public class SettingsUI : MonoBehaviour
     private FirstLaunchUsernamePanel FindLobbyProfilePanel()
     {
         // FindObjectOfType(true) includes inactive objects.
-        FirstLaunchUsernamePanel activePanel = Object.FindObjectOfType<FirstLaunchUsernamePanel>(true);
-        if (activePanel != null)
+        FirstLaunchUsernamePanel panel = Object.FindObjectOfType<FirstLaunchUsernamePanel>(true);
+        if (panel != null)
         {
-            return activePanel;
+            return panel;
         }
 
         // This also returns prefab and asset instances. The valid-scene check keeps only objects
