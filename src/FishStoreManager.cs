@@ -168,7 +168,7 @@ public class FishStoreManager : MonoBehaviour
     /// </summary>
     public int ComputePrice(int fishCount)
     {
-        int blocks = Mathf.CeilToInt((float)fishCount / (float)blockSize);
+        int blocks = Mathf.CeilToInt((float)fishCount / blockSize);
         return blocks * pricePerBlock;
     }
 
@@ -276,7 +276,7 @@ public class FishStoreManager : MonoBehaviour
         fishPack.initialFishCount = fishCount;
         // Price spread over each fish: 75000 coins for 120000 fish gives 0.625 per fish. fishCount
         // is at least step, which is at least 1, so this never divides by zero.
-        fishPack.basePricePerFish = (float)price / (float)fishCount;
+        fishPack.basePricePerFish = (float)price / fishCount;
 
         // Tutorial runs harvest almost immediately
         if (GameSession.Instance != null && GameSession.Instance.isTutorialRun)
