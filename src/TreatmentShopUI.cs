@@ -85,7 +85,6 @@ public class TreatmentShopUI : MonoBehaviour
         amountSlider.onValueChanged.RemoveAllListeners();
 
         var displayName = kind.ToDisplayName();
-        var unit = TreatmentUnits.GetUnit(kind);
 
         switch (kind)
         {
