@@ -113,14 +113,14 @@ public class FishUIEntry : MonoBehaviour
         if (!limitedInfo)
         {
             float bodyWeight = fish.GetAverageWeight();
-            float totalFish = fish.GetTotalBiomassKg();
+            float totalBiomassKg = fish.GetTotalBiomassKg();
             // Example: a 2 kg fish at 0.015 kg food per kg needs 0.030 kg a day; 10,000 fish need
             // 300 kg a day.
             float foodPerFishDailyKg = bodyWeight * fish.foodRequirementPerKg;
             float totalFoodDaily = foodPerFishDailyKg * fish.GetAliveFishCount();
 
             string detail =
-                $"<b>Biomass:</b> {totalFish:N0} kg\n" +
+                $"<b>Biomass:</b> {totalBiomassKg:N0} kg\n" +
                 $"<b>Food/Fish:</b> {foodPerFishDailyKg:F3} kg\n" +
                 $"<b>Total Food:</b> {totalFoodDaily:N0} kg/day";
 
