@@ -90,10 +90,10 @@ public class StorageFishUIEntry : MonoBehaviour, ISimulatable
         daysStoredText.text = $"🧊 Stored: {storageDays} day{(storageDays == 1 ? "" : "s")}";
 
         // Linear model toward full consumption
-        int fridgeShelfLife = fish.GetEffectivePrePackagingShelfLifeDays();
+        int shelfLifeDays = fish.GetEffectivePrePackagingShelfLifeDays();
         // Spoilage grows linearly: 3 of 10 shelf-life days gives 0.3. Values past the shelf life
         // clamp to 1.
-        float consumed = Mathf.Clamp01((float)storageDays / fridgeShelfLife);
+        float consumed = Mathf.Clamp01((float)storageDays / shelfLifeDays);
         targetSpoilageValue = consumed;
 
         spoilageSlider.value = forceInstant
@@ -119,7 +119,7 @@ public class StorageFishUIEntry : MonoBehaviour, ISimulatable
 
         // Waste button once the shelf life has been reached
         if (wasteButton != null)
-            wasteButton.SetActive(storageDays >= fridgeShelfLife);
+            wasteButton.SetActive(storageDays >= shelfLifeDays);
 
         // Sell if < 90% consumed
         if (sellButton != null)
@@ -216,8 +216,8 @@ public class StorageFishUIEntry : MonoBehaviour, ISimulatable
 
         // Outstanding based on spoilage
         int storageDays = fish.GetDaysInStorage();
-        int fridgeShelfLife = fish.GetEffectivePrePackagingShelfLifeDays();
-        float consumed = Mathf.Clamp01((float)storageDays / fridgeShelfLife);
+        int shelfLifeDays = fish.GetEffectivePrePackagingShelfLifeDays();
+        float consumed = Mathf.Clamp01((float)storageDays / shelfLifeDays);
         float remaining = 1f - consumed;
 
         // 50% of outstanding, with a floor of 5% of the base value
