@@ -554,9 +554,9 @@ public class FishPackSimulator : MonoBehaviour, ISimulatable
         // Under ideal conditions, natural deaths become rare: a 12% daily chance of 5% of the
         // usual rate, and at least one fish when it happens. RAS packs are left out, but their age
         // rate is zero anyway.
-        bool logicDictatesZeroDeaths = (foodSatisfaction >= 0.95f) && isInOptimalTemp && !isInApprovedRasMode && totalBiomassKg <= effectiveCageCapacity && averageStress < 0.2f && averageHunger < 0.25f;
+        bool isIdealConditions = (foodSatisfaction >= 0.95f) && isInOptimalTemp && !isInApprovedRasMode && totalBiomassKg <= effectiveCageCapacity && averageStress < 0.2f && averageHunger < 0.25f;
 
-        if (logicDictatesZeroDeaths)
+        if (isIdealConditions)
         {
             float expectedDailyAgeDeaths = aliveFish * ageBasedDeathRate * 0.05f;
             naturalDeaths = 0;
