@@ -242,8 +242,8 @@ public class DiseaseTracker : MonoBehaviour
         {
             // Recovery uses a lower bar (0.45) than infection (0.65), so hunger between the two
             // values neither cures the group nor resets the streak.
-            bool stillOverUnderfed = fish != null && fish.GetAverageHunger() > 0.45f;
-            recoveredFeedingDays = stillOverUnderfed ? 0 : recoveredFeedingDays + 1;
+            bool stillUnderfed = fish != null && fish.GetAverageHunger() > 0.45f;
+            recoveredFeedingDays = stillUnderfed ? 0 : recoveredFeedingDays + 1;
 
             // Two consecutive fed days cure the disease before that day's effects are applied.
             if (recoveredFeedingDays >= 2)
