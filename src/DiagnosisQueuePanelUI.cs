@@ -21,8 +21,8 @@ public class DiagnosisQueuePanelUI : MonoBehaviour
     public void AddJob(LabController.DiagnosisJob job)
     {
         // Always keep job cards so lab switches never lose queued/in-progress diagnoses.
-        GameObject c = Instantiate(queueCardPrefab, queueContainer);
-        DiagnosisQueueCardUI ui = c.GetComponent<DiagnosisQueueCardUI>();
+        GameObject cardObject = Instantiate(queueCardPrefab, queueContainer);
+        DiagnosisQueueCardUI ui = cardObject.GetComponent<DiagnosisQueueCardUI>();
         ui.Setup(job);
         // Linking the card to the job lets LabController update progress and remove the card later
         // through CompleteJob.
