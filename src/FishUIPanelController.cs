@@ -970,7 +970,7 @@ public void OnCheckCageWaterTemperaturePressed()
 
 
 
-        // ‚úÖ NUEVO: quitar el pack del storage aunque el bot√≥n no est√© en Assigned
+        // ‚úÖ quitar el pack del storage aunque el bot√≥n no est√© en Assigned
         foreach (Building storage in BuildingManager.Instance.GetStorageBuildings())
         {
             if (storage.storedFish.Contains(fish))
