@@ -53,7 +53,7 @@ public class SettingsUI : MonoBehaviour
         }
 
         // Prompts default to on: a missing key reads as 1.
-        bool promptsEnabled = PlayerPrefs.GetInt("PromptsEnabled", 1) == 1;
+        bool promptsEnabled = PlayerPrefs.GetInt(PromptsManager.PromptsEnabledPrefKey, 1) == 1;
         if (promptsToggle != null)
         {
             promptsToggle.isOn = promptsEnabled;
@@ -231,7 +231,7 @@ public class SettingsUI : MonoBehaviour
         }
         else
         {
-            PlayerPrefs.SetInt("PromptsEnabled", enabled ? 1 : 0);
+            PlayerPrefs.SetInt(PromptsManager.PromptsEnabledPrefKey, enabled ? 1 : 0);
         }
 
         UpdatePromptsToggleLabel(enabled);
