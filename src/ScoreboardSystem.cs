@@ -293,7 +293,7 @@ public class ScoreboardSystem : MonoBehaviour, ISimulatable
         {
             // Run on the session, which outlives this scene, so a return to the lobby does not
             // stop the submission.
-            MonoBehaviour runner = GameSession.Instance != null ? (MonoBehaviour)GameSession.Instance : this;
+            MonoBehaviour runner = GameSession.Instance != null ? GameSession.Instance : this;
             runner.StartCoroutine(SubmitScoreboardRoutine());
         }
     }
