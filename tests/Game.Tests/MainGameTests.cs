@@ -204,6 +204,7 @@ public class MainGameTests : GameTest
         try
         {
             PlayerPrefs.SetString("Backend.ApiBaseUrl", server.Urls.First() + "/api");
+            PlayerIdentity.TrySetUsername("Ann", out _, out _);
             StartGame("Reno", "Corvina");
             PlayerManager.Instance.SpendMoney(80000);
 
